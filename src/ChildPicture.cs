@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.DomainModel.ChildCare;
-using Common;
+using CMN;
 
 
 public class ChildPicture

@@ -1,11 +1,10 @@
 using System.Data;
 using System;
-using CMN = Common;
-using Sql;
+using CMN;
+using static Sql;
 
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.DomainModel.ChildCare;
-using DTime = DBMapper.Models.DTime;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -164,7 +163,7 @@ public class ClientOld : IdObject<ClientOld>
     if (id_ != 0)
     {
       IDbCommand cmd = SqlMacros.QueryCommand("select * from clients where id=" + id_.ToString(), conn, tran);
-      bool bret = LoadOne(cmd, this);
+      bool bret = Sql.LoadOne(cmd, this);
       return bret;
     }
     else
@@ -625,9 +624,9 @@ public class ClientOld : IdObject<ClientOld>
         {
           switch (oper.OperationType)
           {
-            case OperationOld.Type.EligibilityGranted:
-            case OperationOld.Type.Waitlisted:
-            case OperationOld.Type.ApprovedWaitlist:
+            case OperationOld.Type.EligibilityF:
+            case OperationOld.Type.EligibilityR:
+            case OperationOld.Type.EligibilityP:
               oet = oper.OperationType;
               break;
             default:
@@ -654,9 +653,9 @@ public class ClientOld : IdObject<ClientOld>
           {
             switch (o.OperationType)
             {
-              case OperationOld.Type.EligibilityGranted:
-              case OperationOld.Type.Waitlisted:
-              case OperationOld.Type.ApprovedWaitlist:
+              case OperationOld.Type.EligibilityF:
+              case OperationOld.Type.EligibilityR:
+              case OperationOld.Type.EligibilityP:
                 oper = o;
                 break;
               default:

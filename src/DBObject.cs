@@ -1,4 +1,4 @@
-using Sql;
+using static Sql;
 using System.Data;
 
 public class DBObject: IdObject<DBObject>

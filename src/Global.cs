@@ -6,7 +6,7 @@ using SD = System.Drawing;
 using System.Windows.Forms;
 using System.Timers;
 using System.Collections.Generic;
-using DiskSense.UtilityWrappers;
+using DBUtils = Global;
 using System.Security.Cryptography;
 
 public class Global

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Sql;
+using static Sql;
 public class OperationOld : IdObject<OperationOld>
 {
     static private Dictionary<Type, OType> types_;

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 
-using Sql;
+using static Sql;
 using CMN;
 using BaseObject = Sql.BaseObject<PayPlanOld>;
-using Member = Sql.BaseObject<PayPlanOld>.Member;
 using TELBELIA.Persistence.ChildCare;
 
 public class PayPlanOld : IdObject<PayPlanOld>

@@ -2,10 +2,9 @@ using System;
 using System.Linq;
 using System.Data;
 
-using Sql;
+using static Sql;
 using CMN;
 using BaseObject = Sql.BaseObject<PrintRecord>;
-using Member = Sql.BaseObject<PrintRecord>.Member;
 using TELBELIA.Persistence.Common;
 
 public class PrintRecord : IdObject<PrintRecord>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing.Printing;
-using Sql;
+using static Sql;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 using System.Data;
 using SD = System.Data;
-using CMN = tpr.Common;
-using Sql;
+using CMN;
+using static Sql;
 using TELBELIA.DomainModel.ChildCare;
 using TELBELIA.Persistence.ChildCare;
 public class WeeklyInvoice

@@ -545,7 +545,7 @@ public class Sql
   #endregion
 }
 
-public class SqlMacros
+public static class SqlMacros
 {
   #region SQL stuff
   public static IDbCommand LoadListSelect(IDbConnection conn, IDbTransaction tran, string table)
@@ -556,7 +556,7 @@ public class SqlMacros
     cmd.Transaction = tran;
     return cmd;
   }
-  public static IDbCommand QueryCommand(string query, IDbConnection conn, IDbTransaction tran)
+  public static IDbCommand QueryCommand(this string query, IDbConnection conn, IDbTransaction tran = null)
   {
     IDbCommand cmd = conn.CreateCommand();
     cmd.CommandType = CommandType.Text;
@@ -571,6 +571,14 @@ public class SqlMacros
     cmd.CommandText = procName;
     cmd.Transaction = tran;
     return cmd;
+  }
+  public static bool ExecuteOnRow(this IDbCommand cmd, ref string error)
+  {
+    return Sql.ExecuteOnRow(cmd, ref error);
+  }
+  public static bool InsertRow(this IDbCommand cmd, ref long id, ref string error)
+  {
+    return Sql.InsertRow(cmd, ref id, ref error);
   }
   #endregion
 
@@ -638,7 +646,7 @@ public class SqlMacros
     return v;
   }
 
-  public static string UpdateQuery(string table, Dictionary<string, object> values, uint id, string exclude)
+  public static string UpdateQuery(this string table, Dictionary<string, object> values, uint id, string exclude)
   {
     // values: associate to each field in the db the value specified
     string query = "";
@@ -666,7 +674,7 @@ public class SqlMacros
   }
 
   #region Insert, Update, Fetch single row
-  public static string InsertQuery(string table, Dictionary<string, object> vals,
+  public static string InsertQuery(this string table, Dictionary<string, object> vals,
       string exclude)
   {
     List<string> fields = new List<string>();

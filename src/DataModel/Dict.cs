@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Sql;
+using static Sql;
 
 namespace DataModel
 {

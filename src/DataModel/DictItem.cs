@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Data;
-using Sql;
+using static Sql;
 
 namespace DataModel
 {

@@ -7,7 +7,7 @@ using TELBELIA.Persistence;
 using TELBELIA.DomainModel;
 using TELBELIA.DomainModel.ChildCare;
 
-using Sql;
+using static Sql;
 using System.Data;
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.Report.PrintService;

@@ -6,7 +6,7 @@ using TELBELIA.Persistence;
 using TELBELIA.DomainModel;
 
 using RepTable;
-using Sql;
+using static Sql;
 using System.Data;
 using TELBELIA.Report.PrintService;
 using TELBELIA.Report.PrintService.Common;

@@ -5,7 +5,7 @@ using System.Linq;
 using TELBELIA.DomainModel.ChildCare;
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.Report.PrintService.Common;
-using Sql;
+using static Sql;
 
 namespace Reports
 {

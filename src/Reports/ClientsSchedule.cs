@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Sql;
+using static Sql;
 using System.Drawing.Printing;
 using System.Drawing;
 using TELBELIA.DomainModel.ChildCare;

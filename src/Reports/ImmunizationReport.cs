@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Printing;
 
-using Sql;
+using static Sql;
 using TELBELIA.Report.PrintService.Common;
 
 namespace Reports { 

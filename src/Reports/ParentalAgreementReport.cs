@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TELBELIA.Report.PrintService.Common;
-using Sql;
+using static Sql;
 using System.Drawing.Printing;
 using System.Drawing;
 using Table = RepTable.Table;

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using TELBELIA.DomainModel;
 using TELBELIA.Persistence.ChildCare;
 using RepTable;
-using Sql;
+using static Sql;
 
 namespace Reports
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
 using RepTable;
-using Sql;
+using static Sql;
 
 namespace Reports
 {

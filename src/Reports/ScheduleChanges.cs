@@ -6,7 +6,7 @@ using System.Drawing.Printing;
 using System.Drawing.Text;
 using TELBELIA.DomainModel;
 using RepTable;
-using Sql;
+using static Sql;
 
 namespace Reports
 {

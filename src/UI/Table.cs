@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sql;
+using static Sql;
 using System.Windows.Forms;
 using Utils;
 using DataModel;
