@@ -1,5 +1,5 @@
-using KDC.Report.PrintService.Common;
-using KDC.DomainModel;
+using TELBELIA.Report.PrintService.Common;
+using TELBELIA.DomainModel;
 using System.Drawing;
 
 namespace Reports

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using KDC.Report.PrintService.Common;
-using KDC.DomainModel;
+using TELBELIA.Report.PrintService.Common;
+using TELBELIA.DomainModel;
 using System.Drawing;
 using System.Globalization;
 using System.Data;
-using KDC.Persistence.ChildCare;
+using TELBELIA.Persistence.ChildCare;
 using CMN;
-using KDC.DomainModel.ChildCare;
-using KDC.Persistence;
+using TELBELIA.DomainModel.ChildCare;
+using TELBELIA.Persistence;
 
 namespace Reports
 {
@@ -78,7 +78,7 @@ namespace Reports
                 }
                 else
                 {
-                    var pickupPerson = KDC.Persistence.ChildCare.PickupPersonFacade.LoadById(conn, sign.Value.PickupPersonId.Value)
+                    var pickupPerson = TELBELIA.Persistence.ChildCare.PickupPersonFacade.LoadById(conn, sign.Value.PickupPersonId.Value)
                         .FirstOrDefault();
                     line.Name = pickupPerson.Name;
                     line.Relationship = pickupPerson.IsParent ? "Parent" : "Guardian";
