@@ -255,6 +255,13 @@ public class DocumentReportTests
   }
 
   [Fact]
+  public void ChildInformationReportPrintsForAChildWithoutPhoto()
+  {
+    var amy = Child("Brown", "Amy", 4); // the empty picture: a Bitmap without resolution under mono
+    new ChildInformationReport(ClientFacade.GetById(amy.Id, CMN.Adapt.Open)).Print();
+  }
+
+  [Fact]
   public void EmergencyInformationShowsNAForWhatIsNotKnown()
   {
     var amy = Child("Brown", "Amy", 4);

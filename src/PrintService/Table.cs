@@ -289,7 +289,7 @@ namespace TELBELIA.Report.PrintService.Common
                     if (item.RowSpan <= 1) h = Math.Max(h, ih);
                 }
                 if (row.Policy == null || row.Policy == Row.SizePolicy.Inches) h = Math.Max(h, row.Height);
-                else h = row.Height;
+                else if (!float.IsNaN(row.Height)) h = row.Height; // NaN: worked out from a picture without resolution (mono's new Bitmap)
                 rowH[r] = h;
             }
             for (int r = 0; r < nr; r++)
