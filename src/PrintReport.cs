@@ -129,9 +129,10 @@ public class PrintReport: IReportWithFilter
         if(this.PrintToPdf && !doc_.PrintController.IsPreview) {
             
             if(currentPage_ == 1) pageImages_.Clear();
+            bool turn = e.PageSettings.Landscape && e.PageBounds.Width < e.PageBounds.Height; // mono does not turn PageBounds
             var pageImage = new Bitmap(
-                        e.PageBounds.Width,
-                        e.PageBounds.Height,
+                        turn ? e.PageBounds.Height : e.PageBounds.Width,
+                        turn ? e.PageBounds.Width : e.PageBounds.Height,
                         e.Graphics);
             pageImage.SetResolution(100, 100);
             var pg = Graphics.FromImage(pageImage);
@@ -141,7 +142,7 @@ public class PrintReport: IReportWithFilter
             pg.Save();
             pageImages_.Add(pageImage);
         }
-       if (PrintToImage &&!doc_.PrintController.IsPreview)
+       else if (PrintToImage &&!doc_.PrintController.IsPreview)
         {
             if(currentPage_ == 1) {
                 images_.Clear();
@@ -292,7 +293,9 @@ public class PrintReport: IReportWithFilter
     }
     public virtual void PrintPage(PrintPageEventArgs e, Graphics g)
     {
-        PrintPage(e);
+        var pe = new PrintPageEventArgs(g, e.MarginBounds, e.PageBounds, e.PageSettings);
+        PrintPage(pe);
+        e.HasMorePages = pe.HasMorePages;
     }
 	public void AddStandartHeader(PrintPageEventArgs e, BaseElement main)
 	{

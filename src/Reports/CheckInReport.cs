@@ -74,7 +74,7 @@ namespace Reports
 
         private int currentClient;
 
-        private float rowHeight;
+        private float rowHeight = 0.3f;
         private float sepWidth;
 
         public override void PrintPage(PrintPageEventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using SqlMacros = Sql.Connection;
 
 using System.Data;
 using System.Drawing;
@@ -25,7 +24,7 @@ public override bool PreloadData(IDbConnection conn)
             to_ = Filter.DateTo.Date;
 
 			String sql = String.Format(
-@"select o.comment as reason, o.date as dcdate,c.* from clients c inner join operations o on o.client = c.id where o.oper = 2 and o.date between {0} and {1} order by c.lastname,c.firstname",
+@"select o.comment as reason, o.date as dcdate,c.* from clients c inner join operations o on o.client = c.id where o.type = 2 and o.date between {0} and {1} order by c.lastname,c.firstname",
                 SqlMacros.SqlValue(Filter.DateFrom),
                 SqlMacros.SqlValue(Filter.DateTo));
 

@@ -112,8 +112,8 @@ namespace Reports
 
 		private int weeks_ = 4;
 		private BaseObject<ClientOld>.List_t clients_ = new BaseObject<ClientOld>.List_t();
-		protected System.Collections.Generic.Dictionary<uint, TELBELIA.DomainModel.WeeklyInvoice.DateDict_t> invoices_ =
-			new System.Collections.Generic.Dictionary<uint, TELBELIA.DomainModel.WeeklyInvoice.DateDict_t>();
+		protected System.Collections.Generic.Dictionary<uint, WeeklyInvoice.DateDict_t> invoices_ =
+			new System.Collections.Generic.Dictionary<uint, WeeklyInvoice.DateDict_t>();
 		private Dictionary<uint, double> paidAmount = new Dictionary<uint, double>();
 		private DateTime dt_;
 
@@ -213,7 +213,7 @@ namespace Reports
 
 				for( int w = 0; w < weeks_; w++ )
 				{
-					DateTime wd = dt_.AddDays( 1+7*w );
+					DateTime wd = dt_.AddDays( 7*w );
 					WeeklyInvoice invoice = invoices_.ContainsKey( c.Id ) && invoices_[c.Id].ContainsKey( wd )
 					                        ? invoices_[c.Id][wd] : null;
 					string stt = " ";
@@ -222,6 +222,8 @@ namespace Reports
 					{
 						stt = "due: " + (invoice.DueClient + invoice.DuePayer).ToString();
 						stt = stt + ", paid: " + (invoice.PaidClient + invoice.PaidPayer).ToString();
+						tneed += invoice.DueClient + invoice.DuePayer;
+						tpaid += invoice.PaidClient + invoice.PaidPayer;
 						if( invoice.BalancePayer + invoice.BalanceClient > 0 )
 						{
 							stl += ";cellBackColor:lightgreen";

@@ -3,8 +3,8 @@
 
 CREATE TABLE clients (
   id INT UNSIGNED NOT NULL AUTO_INCREMENT PRIMARY KEY,
-  firstName VARCHAR(128),
-  lastName VARCHAR(128),
+  firstname VARCHAR(128),
+  lastname VARCHAR(128),
   midName VARCHAR(128),
   d_birth DATE,
   address VARCHAR(128),
