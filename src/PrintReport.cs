@@ -363,7 +363,7 @@ public class PrintReport: IReportWithFilter
 	public void Preview()
 	{
 		this.preview_.WindowState = FormWindowState.Maximized;
-		this.preview_.ShowDialog();
+		Document.ShowPreview(this.preview_);
 	}
 	public void PrintReviewFooter(PrintPageEventArgs e,
 	  string style,

@@ -46,7 +46,13 @@ namespace TELBELIA.Report.PrintService.Common
             PrintPreviewDialog preview = new PrintPreviewDialog();
             preview.Document = CreatePrintDocument();
             preview.WindowState = FormWindowState.Maximized;
-            // mono's preview has its print button do nothing (.NET's has a ToolStrip, not a ToolBar): it closes and prints
+            ShowPreview(preview);
+        }
+
+        // shows the preview; its print button prints the document. Mono's button does nothing (a ToolBar;
+        // .NET's is a ToolStrip) and its preview leaves its own controller on the document.
+        public static void ShowPreview(PrintPreviewDialog preview)
+        {
             bool print = false;
             foreach (Control c in preview.Controls)
             {
@@ -60,7 +66,11 @@ namespace TELBELIA.Report.PrintService.Common
                 };
             }
             preview.ShowDialog();
-            if (print) Print();
+            if (print)
+            {
+                preview.Document.PrintController = new StandardPrintController();
+                preview.Document.Print();
+            }
         }
 
         public void Print()
