@@ -115,15 +115,19 @@ namespace TELBELIA.Persistence.ChildCare
     public ClientVisitStorage Load(IDbConnection conn, DateTime from, DateTime to)
     {
       ClientVisitStorage storage = new ClientVisitStorage();
-      foreach (ClientVisit v in MapStorage.Load<ClientVisit>(conn, "select * from clientvisit where date between @p0 and @p1", from, to))
+      foreach (ClientVisit v in LoadBetween(conn, from, to))
         storage.Add(v);
       return storage;
+    }
+    List<ClientVisit> LoadBetween(IDbConnection conn, DateTime from, DateTime to)
+    {
+      return MapStorage.Load<ClientVisit>(conn, "select * from clientvisit where date between @p0 and @p1", from, to);
     }
     // client -> visits on each weekday, index 0 = Monday
     public Dictionary<uint, int[]> LoadWeekdayStatistic(IDbConnection conn, DateTime from, DateTime to)
     {
       Dictionary<uint, int[]> result = new Dictionary<uint, int[]>();
-      foreach (ClientVisit v in MapStorage.Load<ClientVisit>(conn, "select * from clientvisit where date between @p0 and @p1", from, to))
+      foreach (ClientVisit v in LoadBetween(conn, from, to))
       {
         if (!result.ContainsKey(v.ClientId)) result[v.ClientId] = new int[7];
         result[v.ClientId][((int)v.Date.DayOfWeek + 6) % 7]++;
