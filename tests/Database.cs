@@ -14,11 +14,11 @@ public class Db
   {
     Global.Config.Path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.cfg");
     Global.Config.Reconfig();
-    Global.DataBase = "childcare_test";
+    Global.DataBase = Environment.GetEnvironmentVariable("CHILDCARE_TEST_DB") ?? "childcare_test";
     using (var conn = new MySqlConnection(String.Format("Server={0};User ID={1};Password={2}", Global.Server, Global.UserId, Global.Password)))
     {
       conn.Open();
-      new MySqlCommand("DROP DATABASE IF EXISTS childcare_test; CREATE DATABASE childcare_test", conn).ExecuteNonQuery();
+      new MySqlCommand(String.Format("DROP DATABASE IF EXISTS {0}; CREATE DATABASE {0}", Global.DataBase), conn).ExecuteNonQuery();
     }
     Exec(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "db", "schema.sql")));
   }
