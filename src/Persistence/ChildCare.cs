@@ -112,6 +112,20 @@ namespace TELBELIA.Persistence.ChildCare
     {
       return MapStorage.Load<ClientVisit>(conn, "select * from clientvisit where clientid=@p0 and date<=@p1 order by date", client, to);
     }
+    public void Add(IDbConnection conn, ClientVisit v)
+    {
+      IDbCommand cmd = DB.QueryCommand("insert into clientvisit(clientid,date,afterschool) values(@client,@date,@afterschool)", conn);
+      DB.AddParam(cmd, "client", v.ClientId);
+      DB.AddParam(cmd, "date", v.Date.Date);
+      DB.AddParam(cmd, "afterschool", v.Afterschool ? 1 : 0);
+      cmd.ExecuteNonQuery();
+    }
+    public void Remove(IDbConnection conn, ClientVisit v)
+    {
+      IDbCommand cmd = DB.QueryCommand("delete from clientvisit where id=@id", conn);
+      DB.AddParam(cmd, "id", v.Id);
+      cmd.ExecuteNonQuery();
+    }
     public ClientVisitStorage Load(IDbConnection conn, DateTime from, DateTime to)
     {
       ClientVisitStorage storage = new ClientVisitStorage();
