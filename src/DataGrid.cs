@@ -31,6 +31,7 @@ namespace Utils
     public string[] Values;
     public DataGridValuesEditorType ValuesEditorType;
     public Func<string, string> OneWayEncrypt;
+    // a bool shown and chosen as the text it gives for true and false
     public Func<object, string, string> ToStringConverter;
     public Func<object> SetDefaultValue;
   }
@@ -81,7 +82,10 @@ namespace Utils
         }
         DataGridViewColumn col;
         if (type == typeof(bool) && c.ToStringConverter != null)
-          col = new DataGridViewComboBoxColumn { DataSource = new bool[] { true, false }.Select(b => new KeyValuePair<bool, string>(b, c.ToStringConverter(b, c.Property.Name))).ToList(), ValueMember = "Key", DisplayMember = "Value" };
+        {
+          col = new DataGridViewComboBoxColumn();
+          ((DataGridViewComboBoxColumn)col).Items.AddRange(c.ToStringConverter(true, c.Property.Name), c.ToStringConverter(false, c.Property.Name));
+        }
         else if (type == typeof(bool))
           col = new DataGridViewCheckBoxColumn();
         else if (c.Mask != null)
@@ -99,8 +103,9 @@ namespace Utils
         row.Tag = item;
         Write(row, item);
       }
-      view.CellEndEdit += view_CellEndEdit;
-      view.UserDeletingRow += view_UserDeletingRow;
+      view.CellEndEdit += view_Save;
+      view.RowLeave += (s, e) => { if (view.Rows[e.RowIndex].Tag == null) view_Save(s, e); };
+      view.KeyDown += view_KeyDown;
     }
 
     // the item's values into the row's cells; a one-way encrypted value is not shown
@@ -110,7 +115,7 @@ namespace Utils
       {
         DataGridColumn c = (DataGridColumn)cell.OwningColumn.Tag;
         object v = c.Property.GetValue(item, null);
-        cell.Value = c.Values != null ? (v as string ?? "").Split(',').Contains(cell.OwningColumn.Name) : c.OneWayEncrypt != null ? null : v;
+        cell.Value = c.Values != null ? (v as string ?? "").Split(',').Contains(cell.OwningColumn.Name) : c.OneWayEncrypt != null ? null : c.ToStringConverter != null ? c.ToStringConverter(v, c.Property.Name) : v;
       }
     }
 
@@ -122,6 +127,8 @@ namespace Utils
       {
         List<DataGridViewCell> cells = row.Cells.Cast<DataGridViewCell>().Where(x => x.OwningColumn.Tag == c).ToList();
         object v = c.Values != null ? String.Join(",", cells.Where(x => true.Equals(x.Value)).Select(x => x.OwningColumn.Name)) : cells[0].Value;
+        if (c.ToStringConverter != null)
+          v = c.ToStringConverter(true, c.Property.Name).Equals(v);
         if (v == null || v.ToString() == "")
           v = c.OneWayEncrypt != null ? c.Property.GetValue(item, null) : c.SetDefaultValue != null ? c.SetDefaultValue() : null;
         else if (c.OneWayEncrypt != null)
@@ -135,14 +142,15 @@ namespace Utils
       return true;
     }
 
-    // a new row is inserted once its NotNull columns are filled, a saved one updated
-    void view_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+    // a new row is inserted once its NotNull columns are filled, a saved one updated; on a cell's
+    // end of edit, and a new row on leaving it too (mono shows a new row's first cell only then)
+    void view_Save(object sender, DataGridViewCellEventArgs e)
     {
       DataGridViewRow row = ((DataGridView)sender).Rows[e.RowIndex];
       T item = row.Tag as T ?? new T();
       try
       {
-        if (!Read(row, item))
+        if (row.IsNewRow || !Read(row, item))
           return;
         PropertyInfo id = typeof(T).GetProperty("Id");
         IEnumerable<string> names = columns_.Select(c => c.Property.Name.ToLower());
@@ -163,22 +171,24 @@ namespace Utils
       catch (Exception ex) { MessageBox.Show(ex.Message); }
     }
 
-    void view_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
+    // the Delete key removes the selected rows; mono removes them without raising UserDeletingRow
+    void view_KeyDown(object sender, KeyEventArgs e)
     {
-      T item = e.Row.Tag as T;
-      if (item == null)
+      DataGridView view = (DataGridView)sender;
+      if (e.KeyCode != Keys.Delete || !view.AllowUserToDeleteRows)
         return;
       try
       {
-        IDbCommand cmd = CMN.DB.QueryCommand(String.Format("delete from `{0}` where id=@id", typeof(T).Name.ToLower()), GetConnection());
-        CMN.DB.AddParam(cmd, "id", typeof(T).GetProperty("Id").GetValue(item, null));
-        cmd.ExecuteNonQuery();
+        foreach (DataGridViewRow row in view.SelectedRows)
+        {
+          if (!(row.Tag is T))
+            continue;
+          IDbCommand cmd = CMN.DB.QueryCommand(String.Format("delete from `{0}` where id=@id", typeof(T).Name.ToLower()), GetConnection());
+          CMN.DB.AddParam(cmd, "id", typeof(T).GetProperty("Id").GetValue(row.Tag, null));
+          cmd.ExecuteNonQuery();
+        }
       }
-      catch (Exception ex)
-      {
-        MessageBox.Show(ex.Message);
-        e.Cancel = true;
-      }
+      catch (Exception ex) { MessageBox.Show(ex.Message); }
     }
   }
 
@@ -202,8 +212,8 @@ namespace Utils
       }
       Controls.Add(view_);
       grid.Bind(view_);
-      // the cell being typed in is saved when the dialog closes
-      FormClosing += delegate { view_.EndEdit(); };
+      // the cell being typed in and its row are saved when the dialog closes
+      FormClosing += delegate { view_.CurrentCell = null; };
     }
     public static void Open(IDataGrid grid, DataGridDialogSelectMode mode, bool editable = true, int width = 600, int height = 400)
     {
