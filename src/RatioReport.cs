@@ -60,7 +60,7 @@ public class RatioReport : Document
             table.Add(0, 1, " ", 2);
 
             int l = 2;
-            for (DateTime d = from_; d < to_; d = d.AddDays(1)) {
+            for (DateTime d = from_; d <= to_; d = d.AddDays(1)) {
                 table.Add(l, 1, d.DayOfWeek.ToString().Substring(0, 3));
                 table.Add(l, 2, d.Day.ToString());
                 l++;
@@ -78,7 +78,7 @@ public class RatioReport : Document
                 l = 2;
                 table.SetBorder(k, RectangleStyle.Border.Right, 0.01f);
                 table.SetBorder(k + 1, RectangleStyle.Border.Right, 0.01f);
-                for (DateTime d = from_; d < to_; d = d.AddDays(1)) {
+                for (DateTime d = from_; d <= to_; d = d.AddDays(1)) {
                     int c = total.ContainsKey(d) ? total[d].ContainsKey(group.Id) ? total[d][group.Id] : 0 : 0;
                     string ds = c == 0 ? "" : c.ToString();
                     if (group.Id == 1 && total.ContainsKey(d) && total[d].ContainsKey(6) && total[d][6] > 0) ds += "+" + total[d][6].ToString();
