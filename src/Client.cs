@@ -322,6 +322,7 @@ public class ClientOld : IdObject<ClientOld>
     memberFields.Add("caps", "caps");
   }
 
+  public string Schedule { get { return getString("schedule"); } }
   public bool IsCaps { get { return getBool("caps"); } set { if (value) set("caps", 1); else set("caps", null); } }
 
   public string RaceName

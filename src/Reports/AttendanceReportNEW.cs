@@ -12,6 +12,7 @@ using System.Data;
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.Report.PrintService;
 using TELBELIA.Report.PrintService.Common;
+using Client = ClientOld;
 
 namespace Reports
 {
