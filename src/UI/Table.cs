@@ -591,7 +591,8 @@ namespace UI
 
 							TableLayoutPanel table = new TableLayoutPanel();
 							b.Controls.Add(table);
-							table.Dock = DockStyle.Fill;
+							table.Location = b.DisplayRectangle.Location;
+							table.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 							table.AutoSize = true;
 
 							if (clf.Mask.Length > 0)
