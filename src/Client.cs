@@ -679,6 +679,8 @@ public class ClientOld : IdObject<ClientOld>
   {
     plans_.Clear();
     operations_.Clear();
+    ingroup_.Clear();
+    onhold_.Clear();
     BaseObject<OperationOld>.List_t operations = new BaseObject<OperationOld>.List_t();
     bool bretn = OperationOld.LoadList(Id, conn, tran, operations);
     bretn = bretn ?  InGroupInfo.Load(conn, ingroup_,Id) : bretn;

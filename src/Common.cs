@@ -78,6 +78,19 @@ namespace CMN
     {
       return true;
     }
+    public bool Save(IDbConnection conn, IDbTransaction tran, ref string err)
+    {
+      if (id_ > 0)
+        return Sql.ExecuteOnRow(DB.QueryCommand(DBTable.UpdateQuery(values_, id_, "id"), conn, tran), ref err);
+      long id = 0;
+      bool ret = Sql.InsertRow(DB.QueryCommand(DBTable.InsertQuery(values_, "id"), conn, tran), ref id, ref err);
+      if (ret) id_ = (uint)id;
+      return ret;
+    }
+    public bool Remove(IDbConnection conn, IDbTransaction tran, ref string err)
+    {
+      return Sql.ExecuteOnRow(DB.QueryCommand("delete from " + DBTable + " where id=" + id_, conn, tran), ref err);
+    }
   }
 
   // A file kept in the database, so that every desk sees it.

@@ -138,7 +138,7 @@ namespace UI
         {
             OperationForm frm = new OperationForm(client, type);
             frm.ShowDialog();
-            field.Fill();
+            editor_.Fill();
         }
 
         private void ClickClientField(ClientOld client, string name, FieldManager field)
