@@ -43,7 +43,7 @@ public class ClientFormTests
   }
 
   // the card's prior/next buttons keep a child's id in their Tag: found through the card's editor
-  static Button NavButton(ClientForm f, string name)
+  internal static Button NavButton(ClientForm f, string name)
   {
     var editor = (ClientForm.Editor)typeof(ClientForm).GetField("editor_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
     return editor.Template.GetButton(name);
@@ -60,7 +60,7 @@ public class ClientFormTests
   }
 
   // a modal dialog blocks: act runs on the dialog F once the click has shown it, and closes it
-  static void OnDialog<F>(Action open, Action<F> act) where F : Form
+  internal static void OnDialog<F>(Action open, Action<F> act) where F : Form
   {
     bool seen = false;
     Exception error = null;

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using UI;
+using Xunit;
+
+// All Children as MainForm opens it: new ClientsForm(), its filters, a child opened on its card, a new child.
+[Collection("db")]
+public class ClientsFormTests
+{
+  public ClientsFormTests()
+  {
+    Db.Reset();
+  }
+
+  static T Private<T>(ClientsForm f, string name)
+  {
+    return (T)typeof(ClientsForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+  }
+
+  static void Invoke(ClientsForm f, string handler, EventArgs e)
+  {
+    typeof(ClientsForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, e });
+  }
+
+  static string[] Names(ClientsForm f)
+  {
+    return Private<DataGridView>(f, "gvClients").Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
+  }
+
+  [Fact]
+  public void FiltersListTheChildrenByStatusAndADoubleClickOpensTheCard()
+  {
+    var active = Db.Child("Adams", "Amy", DateTime.Today.AddDays(-10));
+    var gone = Db.Child("Brown", "Ben", DateTime.Today.AddDays(-10));
+    string err = "";
+    Assert.True(new OperationOld(OperationOld.Type.Discharged, gone.Id, DateTime.Today.AddDays(-1)).Create(CMN.Adapt.Open, null, ref err), err);
+    using (var form = new ClientsForm())
+    {
+      Assert.Equal(new[] { "Adams, Amy" }, Names(form));
+      Private<RadioButton>(form, "rbInActive").Checked = true;
+      Assert.Equal(new[] { "Brown, Ben" }, Names(form));
+      Private<RadioButton>(form, "rbAll").Checked = true;
+      Assert.Equal(new[] { "Adams, Amy", "Brown, Ben" }, Names(form));
+
+      ClientFormTests.OnDialog<ClientForm>(() => Invoke(form, "gvClients_CellDoubleClick", new DataGridViewCellEventArgs(0, 1)), card =>
+      {
+        Assert.Equal(gone.Id, ((ClientForm.Editor)typeof(ClientForm).GetField("editor_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).Current.Id);
+        Assert.Equal(active.Id, Convert.ToUInt32(ClientFormTests.NavButton(card, "btnPriorClient").Tag));
+        card.Close();
+      });
+    }
+  }
+
+  [Fact]
+  public void ANewChildIsSavedAndListed()
+  {
+    using (var form = new ClientsForm())
+    {
+      Private<TextBox>(form, "teLastName").Text = "Cole";
+      Private<TextBox>(form, "teFirstName").Text = "Cara";
+      ClientFormTests.OnDialog<ClientForm>(() => Invoke(form, "btnNew_Click", EventArgs.Empty), card => card.Close());
+      Assert.Equal(new[] { "Cole, Cara" }, Names(form));
+    }
+    var all = new ClientOld.List_t();
+    ClientOld.LoadAllClients(CMN.Adapt.Open, all);
+    Assert.Equal("Cole, Cara", all.Single().FullName);
+  }
+}
