@@ -30,7 +30,7 @@ public class ClientFormTests
   }
 
   // the control of the layout cell with this member or name
-  static Control Field(Control root, string key)
+  internal static Control Field(Control root, string key)
   {
     foreach (Control c in root.Controls)
     {

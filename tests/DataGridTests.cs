@@ -1,15 +1,15 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CMN;
-using TELBELIA.DomainModel.ChildCare;
-using TELBELIA.DomainModel.Common;
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.Persistence.Common;
+using UI;
 using Utils;
 using Xunit;
 
-// The grids as MainForm (Users) and ClientForm (pick-up persons) configure them, edited in the dialog's grid.
+// The grids that MainForm (Groups, Users) and ClientForm (pick-up persons) open, edited in the dialog's grid.
 [Collection("db")]
 public class DataGridTests
 {
@@ -17,74 +17,83 @@ public class DataGridTests
   {
     Db.Reset();
     Db.Exec("delete from localuser where initials <> 'ADM'");
+    Db.Exec("delete from `group` where id > 6");
   }
 
-  // what the grid does when the user leaves a cell or presses a key in it
-  static void Raise(object grid, string handler, DataGridView view, EventArgs e)
+  static DataGridView View(DataGridDialog d)
   {
-    grid.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { view, e });
+    return (DataGridView)d.Controls[0];
   }
 
   // the user types a value in a cell of the row and leaves the cell
-  static void Type(object grid, DataGridView view, int row, string column, object value)
+  static void Type(DataGridView view, int row, string column, object value)
   {
     view.Rows[row].Cells[column].Value = value;
-    Raise(grid, "view_Save", view, new DataGridViewCellEventArgs(view.Columns[column].Index, row));
+    typeof(DataGridView).GetMethod("OnCellEndEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new DataGridViewCellEventArgs(view.Columns[column].Index, row) });
   }
 
   [Fact]
   public void PickupPersonsAreAddedEditedAndDeletedInTheDialog()
   {
     var client = Db.Child("Brown", "Amy", new DateTime(2026, 1, 5));
-    DataGrid<PickupPerson> frmGrid = new DataGrid<PickupPerson>("PickupPersons",
-        x => x.Name, x => x.IsParent, x => x.IsActive, x => x.ClientId);
-    frmGrid.Get(x => x.IsParent).ToStringConverter = delegate(object v, string f) { return (bool) v?"parent":"guardian"; };
-    frmGrid.Get(x => x.IsActive).ToStringConverter = delegate(object v, string f) { return (bool) v?"yes":"no"; };
-    frmGrid.GetConnection = delegate() { return CMN.Adapt.Open; };
-    frmGrid.LoadAll = delegate() { return PickupPersonFacade.GetByClient(client.Id, CMN.Adapt.Open); };
-    frmGrid.NotNull(x => x.Name);
-    frmGrid.Get(x=>x.ClientId).SetDefaultValue = delegate() { return client.Id; };
-    var view = (DataGridView)new DataGridDialog(frmGrid, DataGridDialogSelectMode.Single, true, 500, 400).Controls[0];
+    Db.Exec("insert into pickupperson(clientid,name,isparent,isactive) values(@p0,'Mary',1,1)", client.Id);
+    using (var card = new ClientForm())
+    {
+      card.LoadClient(client.Id);
+      card.Show();
+      var btn = (Button)ClientFormTests.Field(card, "PickupPerson");
+      ClientFormTests.OnDialog<DataGridDialog>(btn.PerformClick, d =>
+      {
+        var view = View(d);
+        int row = view.Rows.Add();
+        Type(view, row, "IsParent", "guardian");
+        Assert.Single(PickupPersonFacade.GetByClient(client.Id, Adapt.Open));
+        Type(view, row, "Name", "Grandma");
+        Type(view, row, "Name", "Grandma Sue");
+        Assert.Equal(new[] { "Mary", "Grandma Sue" }, PickupPersonFacade.GetByClient(client.Id, Adapt.Open).Select(p => p.Name));
 
-    int row = view.Rows.Add();
-    Type(frmGrid, view, row, "IsParent", "parent");
-    Assert.Empty(PickupPersonFacade.GetByClient(client.Id, Adapt.Open));
-    Type(frmGrid, view, row, "Name", "Grandma");
-    Type(frmGrid, view, row, "Name", "Grandma Sue");
+        view.Rows[0].Selected = true;
+        typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new KeyEventArgs(Keys.Delete) });
+        d.Close();
+      });
+    }
     var p = Assert.Single(PickupPersonFacade.GetByClient(client.Id, Adapt.Open));
-    Assert.Equal("Grandma Sue", p.Name);
-    Assert.True(p.IsParent);
-    Assert.False(p.IsActive);
-
-    view.Rows[row].Selected = true;
-    Raise(frmGrid, "view_KeyDown", view, new KeyEventArgs(Keys.Delete));
-    Assert.Empty(PickupPersonFacade.GetByClient(client.Id, Adapt.Open));
+    Assert.Equal(new object[] { "Grandma Sue", false, client.Id }, new object[] { p.Name, p.IsParent, p.ClientId });
   }
 
   [Fact]
-  public void UserAddedInTheDialogLogsInWithTheTypedPasswordAndRoles()
+  public void AdministratorAddsAGroupAndAUserWhoLogsInWithTheTypedPasswordAndRoles()
   {
-    DataGrid<LocalUser> userDictionary = new DataGrid<LocalUser>("Users");
-    userDictionary.GetConnection = () => { return Adapt.Open; };
-    userDictionary.LoadAll = () => { return LocalUserFacade.Users; };
-    userDictionary.Get(x => x.Password).OneWayEncrypt = (string v) => Utils.text.EncodeUserPasswordBase64(v);
-    userDictionary.Get(x => x.Phone).Mask = "(000)-000-0000";
-    userDictionary.NotNull(x => x.Roles, x => x.Initials, x => x.Password, x => x.Name);
-    userDictionary.Get(x => x.Roles).Values = new string[] { "admin", "app" };
-    userDictionary.Get(x => x.Roles).ValuesEditorType = DataGridValuesEditorType.Checkbox;
-    var view = (DataGridView)new DataGridDialog(userDictionary, DataGridDialogSelectMode.View).Controls[0];
-
-    int row = view.Rows.Add();
-    Type(userDictionary, view, row, "Name", "John Doe");
-    Type(userDictionary, view, row, "Initials", "JD");
-    Type(userDictionary, view, row, "Password", "secret");
-    Assert.False(LocalUserFacade.Login(Adapt.Open, "JD", "secret"));
-    Type(userDictionary, view, row, "admin", true);
-    Assert.Null(view.Rows[row].Cells["Password"].Value);
-    Type(userDictionary, view, row, "Phone", "(555)-123-4567");
-
+    Assert.True(LocalUserFacade.Login(Adapt.Open, "ADM", "admin"));
+    using (var main = new MainForm())
+    {
+      main.Show();
+      var buttons = main.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().ToList();
+      Assert.Equal(new[] { "Groups", "Users" }, buttons.Select(b => b.Text));
+      ClientFormTests.OnDialog<DataGridDialog>(buttons[0].PerformClick, d =>
+      {
+        Type(View(d), View(d).Rows.Add(), "Name", "Summer Camp");
+        d.Close();
+      });
+      Assert.Equal("Summer Camp", GroupFacade.FindName(GroupFacade.Groups.Max(g => g.Id)));
+      ClientFormTests.OnDialog<DataGridDialog>(buttons[1].PerformClick, d =>
+      {
+        var view = View(d);
+        int row = view.Rows.Add();
+        Type(view, row, "Name", "John Doe");
+        Type(view, row, "Initials", "JD");
+        Type(view, row, "Password", "secret");
+        Assert.False(LocalUserFacade.Login(Adapt.Open, "JD", "secret"));
+        Type(view, row, "app", true);
+        Assert.Null(view.Rows[row].Cells["Password"].Value);
+        Type(view, row, "Phone", "(555)-123-4567");
+        d.Close();
+      });
+    }
     Assert.True(LocalUserFacade.Login(Adapt.Open, "JD", "secret"));
-    Assert.True(LocalUserFacade.CurrentUser.HasAdmin);
     Assert.Equal("(555)-123-4567", LocalUserFacade.CurrentUser.Phone);
+    Assert.False(LocalUserFacade.CurrentUser.HasAdmin);
+    using (var main = new MainForm())
+      Assert.Empty(main.Controls.OfType<FlowLayoutPanel>().Single().Controls);
   }
 }

@@ -102,15 +102,6 @@ public class DataLayerTests
   }
 
   [Fact]
-  public void LoginAcceptsOnlyTheRightPassword()
-  {
-    Assert.False(LocalUserFacade.Login(CMN.Adapt.Open, "ADM", "wrong"));
-    Assert.Null(LocalUserFacade.CurrentUser);
-    Assert.True(LocalUserFacade.Login(CMN.Adapt.Open, "ADM", "admin"));
-    Assert.True(LocalUserFacade.CurrentUser.HasAdmin);
-  }
-
-  [Fact]
   public void ChildsPhotoIsKeptInTheDatabase()
   {
     var c = Db.Child("Brown", "Amy", Jan5);

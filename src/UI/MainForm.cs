@@ -64,6 +64,7 @@ namespace UI
                 button.Click += Dictionary_Click;
 
             }
+            layDictionaries.AutoSize = false; layDictionaries.AutoSize = true; // mono sizes the panel to its buttons only when AutoSize is set
             btnClients.Enabled = true;
             btnAttendance.Enabled = true;
             layDictionaries.Visible = dictionaryGrids.Count > 0;
