@@ -228,6 +228,8 @@ public class ClientFormTests
       var photo = ((TableLayoutPanel)Field(form, "tblPhoto").Controls[0]).Controls.OfType<PictureBox>().Single();
       Assert.Equal(new Size(300, 450), photo.Image.Size);
       Assert.Equal(new Size(200, 300), photo.Size);
+      Assert.True(form.LoadClient(Db.Child("Adams", "Ann", Today).Id));
+      Assert.Equal(new Size(200, 200), photo.Image.Size); // no photo: the empty picture
     }
   }
 

@@ -1,7 +1,4 @@
 using System;
-using System.Drawing;
-using System.IO;
-using TELBELIA.Persistence.Common;
 using Xunit;
 
 [Collection("db")]
@@ -99,17 +96,6 @@ public class DataLayerTests
     Assert.Equal("Brown, Anna", c.FullName);
     Assert.Equal("05/17/2022", c.BirthdayInfo);
     Assert.Equal("0010100", c.getString("schedule"));
-  }
-
-  [Fact]
-  public void ChildsPhotoIsKeptInTheDatabase()
-  {
-    var c = Db.Child("Brown", "Amy", Jan5);
-    var path = Path.GetTempFileName();
-    new Bitmap(30, 40).Save(path, System.Drawing.Imaging.ImageFormat.Png);
-    Assert.True(ChildPicture.Save(c.Id, path));
-    Assert.Equal(new Size(30, 40), ChildPicture.Get(c.Id).Size);
-    Assert.Equal(new Size(200, 200), ChildPicture.Get(c.Id + 1).Size); // no photo: the empty picture
   }
 
   [Fact]

@@ -19,7 +19,7 @@ public class DocumentReportTests
     Db.Reset();
   }
 
-  static ClientOld Child(string last, string first, uint group)
+  internal static ClientOld Child(string last, string first, uint group)
   {
     var c = Db.Child(last, first, new DateTime(2025, 12, 1));
     Db.Exec("insert into ingroupinfo(client,gr,date) values(@p0,@p1,'2025-12-01')", c.Id, group);

@@ -17,13 +17,6 @@ public class StatisticFormTests
     Db.Reset();
   }
 
-  static ClientOld Kid(string last, string first, uint group)
-  {
-    var c = Db.Child(last, first, new DateTime(2025, 12, 1));
-    Db.Exec("insert into ingroupinfo(client,gr,date) values(@p0,@p1,'2025-12-01')", c.Id, group);
-    return c;
-  }
-
   static T Get<T>(Form f, string name) where T : Control
   {
     return (T)f.Controls.Find(name, true)[0];
@@ -38,8 +31,8 @@ public class StatisticFormTests
   [Fact]
   public void ServiceAgreementGetsTheChosenChildrenAndDay()
   {
-    Kid("Brown", "Amy", 4);
-    Kid("Clark", "Ben", 1);
+    DocumentReportTests.Child("Brown", "Amy", 4);
+    DocumentReportTests.Child("Clark", "Ben", 1);
     var f = new StatisticForm(2026, 1);
     f.Show(); // a button clicks on a shown form
     Select(f, "Service Agreement (Russian)");
@@ -56,8 +49,8 @@ public class StatisticFormTests
   [Fact]
   public void PreKSignInSheetShowsTheWeekOfTheDay()
   {
-    var amy = Kid("Brown", "Amy", 4);
-    Kid("Clark", "Ben", 1);
+    var amy = DocumentReportTests.Child("Brown", "Amy", 4);
+    DocumentReportTests.Child("Clark", "Ben", 1);
     Db.Exec("insert into sign(clientid,type,daterec,signature) values(@p0,1,'2026-01-05 08:05:00','')", amy.Id);
     Db.Exec("insert into sign(clientid,type,daterec,signature) values(@p0,0,'2026-01-05 17:05:00','')", amy.Id);
     var f = new StatisticForm(2026, 1);
@@ -76,8 +69,8 @@ public class StatisticFormTests
   [Fact]
   public void AttendanceIsBuiltForTheMonthAndCheckedGroup()
   {
-    var amy = Kid("Brown", "Amy", 4);
-    var ben = Kid("Clark", "Ben", 1);
+    var amy = DocumentReportTests.Child("Brown", "Amy", 4);
+    var ben = DocumentReportTests.Child("Clark", "Ben", 1);
     Db.Exec("insert into clientvisit(clientid,date) values(@p0,'2026-02-03')", amy.Id);
     Db.Exec("insert into clientvisit(clientid,date) values(@p0,'2026-02-03')", ben.Id);
     var f = new StatisticForm(2026, 1);

@@ -13,7 +13,7 @@ namespace ChildCare
     {
         public enum Type { Group, Hold, Enroll, Eligibility }
 
-        private delegate bool Change(IDbConnection conn, IDbTransaction tran, ref string err);
+        internal delegate bool Change(IDbConnection conn, IDbTransaction tran, ref string err);
 
         private ClientOld client_;
         private Type type_;
@@ -74,12 +74,17 @@ namespace ChildCare
             Fill();
         }
 
-        private Control Place(Control c, string name, int x, int y, int width)
+        internal static Control Place(Form form, Control c, string name, int x, int y, int width)
         {
             c.Name = name;
             c.SetBounds(x, y, width, c.Height);
-            Controls.Add(c);
+            form.Controls.Add(c);
             return c;
+        }
+
+        private Control Place(Control c, string name, int x, int y, int width)
+        {
+            return Place(this, c, name, x, y, width);
         }
 
         private void Fill()
@@ -110,8 +115,14 @@ namespace ChildCare
             lbItems.Items.Add(text);
         }
 
-        // saves the change, then the child's lists are loaded again
         private void Run(Change change)
+        {
+            Save(client_, change);
+            Fill();
+        }
+
+        // saves the change, then the child's lists are loaded again
+        internal static void Save(ClientOld client, Change change)
         {
             IDbConnection conn = CMN.Adapt.Open;
             IDbTransaction tran = CMN.DB.BeginTransaction(conn);
@@ -123,8 +134,7 @@ namespace ChildCare
                 tran.Rollback();
                 MessageBox.Show(err);
             }
-            client_.InitMembers(conn, null);
-            Fill();
+            client.InitMembers(conn, null);
         }
 
         private bool AddPeriod<T>(T item, IDbConnection conn, IDbTransaction tran, ref string err) where T : CMN.DBItem<T>, new()

@@ -11,8 +11,6 @@ namespace ChildCare
     // the child's pay plans: listed, added (a plan for a week that has one takes its place) and removed
     public class PlanForm : Form
     {
-        private delegate bool Change(IDbConnection conn, IDbTransaction tran, ref string err);
-
         private ClientOld client_;
         private List<PayPlanOld> items_ = new List<PayPlanOld>();
 
@@ -69,10 +67,7 @@ namespace ChildCare
 
         private Control Place(Control c, string name, int x, int y, int width)
         {
-            c.Name = name;
-            c.SetBounds(x, y, width, c.Height);
-            Controls.Add(c);
-            return c;
+            return OperationForm.Place(this, c, name, x, y, width);
         }
 
         private void Fill()
@@ -84,19 +79,9 @@ namespace ChildCare
         }
 
         // saves the change, then the child's plans are loaded again
-        private void Run(Change change)
+        private void Run(OperationForm.Change change)
         {
-            IDbConnection conn = CMN.Adapt.Open;
-            IDbTransaction tran = CMN.DB.BeginTransaction(conn);
-            string err = "";
-            if (change(conn, tran, ref err))
-                tran.Commit();
-            else
-            {
-                tran.Rollback();
-                MessageBox.Show(err);
-            }
-            client_.LoadPlans();
+            OperationForm.Save(client_, change);
             Fill();
         }
 
