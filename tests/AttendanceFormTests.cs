@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using TELBELIA.DomainModel.ChildCare;
 using TELBELIA.Persistence.ChildCare;
@@ -24,15 +23,9 @@ public class AttendanceFormTests
     Db.Exec("update clients set schedule='0111110' where id=@p0", amy.Id);
   }
 
-  static object Field(object o, string name)
-  {
-    return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-  }
-
   static void Call(AttendanceForm1 f, string handler, int day, int row)
   {
-    typeof(AttendanceForm1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
-      .Invoke(f, new object[] { null, new DataGridViewCellEventArgs(day - 1, row) });
+    Reflect.Call(f, handler, new DataGridViewCellEventArgs(day - 1, row));
   }
 
   ClientVisit Visit(int day)
@@ -49,19 +42,19 @@ public class AttendanceFormTests
     Call(f, "gvDays_CellClick", 3, 0);
     Assert.Null(Visit(3));
 
-    ((CheckBox)Field(f, "chkAfterschool")).Checked = true;
+    ((CheckBox)Reflect.Field(f, "chkAfterschool")).Checked = true;
     Call(f, "gvDays_CellClick", 4, 0);
     Assert.True(Visit(4).Afterschool);
-    Assert.Equal("A", ((DataGridView)Field(f, "gvDays"))[3, 0].Value);
+    Assert.Equal("A", ((DataGridView)Reflect.Field(f, "gvDays"))[3, 0].Value);
   }
 
   [Fact]
   public void StaffCountsOfTheChosenGroupAreSaved()
   {
     var f = new AttendanceForm1(Nov1, Nov30);
-    var cb = (ComboBox)Field(f, "cbGroup");
+    var cb = (ComboBox)Reflect.Field(f, "cbGroup");
     cb.SelectedItem = cb.Items.Cast<Group>().First(g => g.Id == 4);
-    var grid = (DataGridView)Field(f, "gvDays");
+    var grid = (DataGridView)Reflect.Field(f, "gvDays");
     grid[4, 1].Value = "3";
     Call(f, "gvDays_CellEndEdit", 5, 1);
     grid[4, 2].Value = "2";
@@ -78,7 +71,7 @@ public class AttendanceFormTests
   {
     Db.Exec("insert into holdinfo(client,date,dateto) values(@p0,@p1,@p2)", amy.Id, new DateTime(2026, 11, 10), new DateTime(2026, 11, 12));
     Db.Exec("insert into clientvisit(clientid,date) values(@p0,@p1)", amy.Id, new DateTime(2026, 11, 3));
-    var grid = (DataGridView)Field(new AttendanceForm1(Nov1, Nov30), "gvDays");
+    var grid = (DataGridView)Reflect.Field(new AttendanceForm1(Nov1, Nov30), "gvDays");
     Func<int, Color> back = day => grid[day - 1, 0].Style.BackColor;
     Assert.Equal(Global.Config.VisitedBGColor, back(3));
     Assert.Equal(Global.Config.PlannedBGColor, back(4));

@@ -45,7 +45,7 @@ public class ClientFormTests
   // the card's prior/next buttons keep a child's id in their Tag: found through the card's editor
   internal static Button NavButton(ClientForm f, string name)
   {
-    var editor = (ClientForm.Editor)typeof(ClientForm).GetField("editor_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+    var editor = (ClientForm.Editor)Reflect.Field(f, "editor_");
     return editor.Template.GetButton(name);
   }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using UI;
 using Xunit;
@@ -14,19 +13,9 @@ public class ClientsFormTests
     Db.Reset();
   }
 
-  static T Private<T>(ClientsForm f, string name)
-  {
-    return (T)typeof(ClientsForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-  }
-
-  static void Invoke(ClientsForm f, string handler, EventArgs e)
-  {
-    typeof(ClientsForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { null, e });
-  }
-
   static string[] Names(ClientsForm f)
   {
-    return Private<DataGridView>(f, "gvClients").Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
+    return ((DataGridView)Reflect.Field(f, "gvClients")).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
   }
 
   [Fact]
@@ -39,14 +28,14 @@ public class ClientsFormTests
     using (var form = new ClientsForm())
     {
       Assert.Equal(new[] { "Adams, Amy" }, Names(form));
-      Private<RadioButton>(form, "rbInActive").Checked = true;
+      ((RadioButton)Reflect.Field(form, "rbInActive")).Checked = true;
       Assert.Equal(new[] { "Brown, Ben" }, Names(form));
-      Private<RadioButton>(form, "rbAll").Checked = true;
+      ((RadioButton)Reflect.Field(form, "rbAll")).Checked = true;
       Assert.Equal(new[] { "Adams, Amy", "Brown, Ben" }, Names(form));
 
-      ClientFormTests.OnDialog<ClientForm>(() => Invoke(form, "gvClients_CellDoubleClick", new DataGridViewCellEventArgs(0, 1)), card =>
+      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "gvClients_CellDoubleClick", new DataGridViewCellEventArgs(0, 1)), card =>
       {
-        Assert.Equal(gone.Id, ((ClientForm.Editor)typeof(ClientForm).GetField("editor_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).Current.Id);
+        Assert.Equal(gone.Id, ((ClientForm.Editor)Reflect.Field(card, "editor_")).Current.Id);
         Assert.Equal(active.Id, Convert.ToUInt32(ClientFormTests.NavButton(card, "btnPriorClient").Tag));
         card.Close();
       });
@@ -58,9 +47,9 @@ public class ClientsFormTests
   {
     using (var form = new ClientsForm())
     {
-      Private<TextBox>(form, "teLastName").Text = "Cole";
-      Private<TextBox>(form, "teFirstName").Text = "Cara";
-      ClientFormTests.OnDialog<ClientForm>(() => Invoke(form, "btnNew_Click", EventArgs.Empty), card => card.Close());
+      ((TextBox)Reflect.Field(form, "teLastName")).Text = "Cole";
+      ((TextBox)Reflect.Field(form, "teFirstName")).Text = "Cara";
+      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "btnNew_Click", EventArgs.Empty), card => card.Close());
       Assert.Equal(new[] { "Cole, Cara" }, Names(form));
     }
     var all = new ClientOld.List_t();

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using MySqlConnector;
 using Xunit;
 
@@ -47,6 +48,22 @@ public class Db
     Assert.True(c.Create(conn, null, ref err), err);
     Assert.True(new OperationOld(OperationOld.Type.Enrolled, c.Id, enrolled).Create(conn, null, ref err), err);
     return Load(c.Id);
+  }
+
+  // a child enrolled on the day given, in a group (0: none), with the columns given set
+  public static ClientOld Child(string last, string first, DateTime enrolled, uint group, string set = null, params object[] args)
+  {
+    var c = Child(last, first, enrolled);
+    if (group > 0) Exec("insert into ingroupinfo(client,gr,date) values(@p0,@p1,@p2)", c.Id, group, enrolled);
+    if (set != null) Exec("update clients set " + set + " where id=@p" + args.Length, args.Concat(new object[] { c.Id }).ToArray());
+    return Load(c.Id);
+  }
+
+  public static ClientOld.List_t All()
+  {
+    var list = new ClientOld.List_t();
+    Assert.True(ClientOld.LoadAllClients(CMN.Adapt.Open, list));
+    return list;
   }
 
   public static ClientOld Load(uint id)

@@ -21,9 +21,7 @@ public class DocumentReportTests
 
   internal static ClientOld Child(string last, string first, uint group)
   {
-    var c = Db.Child(last, first, new DateTime(2025, 12, 1));
-    Db.Exec("insert into ingroupinfo(client,gr,date) values(@p0,@p1,'2025-12-01')", c.Id, group);
-    return Db.Load(c.Id);
+    return Db.Child(last, first, new DateTime(2025, 12, 1), group);
   }
 
   static void Pay(ClientOld c, string date, float amount, string cheque, string direct, int card, int caps, int credit)
@@ -44,13 +42,6 @@ public class DocumentReportTests
     var ms = new MemoryStream();
     bmp.Save(ms, ImageFormat.Png);
     return Convert.ToBase64String(ms.ToArray());
-  }
-
-  static ClientOld.List_t All()
-  {
-    var list = new ClientOld.List_t();
-    Assert.True(ClientOld.LoadAllClients(CMN.Adapt.Open, list));
-    return list;
   }
 
   // the cells of a page in reading order, nested tables included
@@ -138,7 +129,7 @@ public class DocumentReportTests
     var ratios = new RatioOld.Daily();
     RatioOld.Load(CMN.Adapt.Open, Jan5, Jan5.AddDays(5), ratios);
     var visits = ClientVisitFacade.Instance.Load(CMN.Adapt.Open, Jan5, Jan5.AddDays(5));
-    var report = new RatioReport(Jan5, Jan5.AddDays(5), ratios, visits, All());
+    var report = new RatioReport(Jan5, Jan5.AddDays(5), ratios, visits, Db.All());
     report.Create();
     Assert.True(report.Landscape);
     var at10 = (Table)report.Pages[0].Table.GetItem(0, 1);
@@ -161,7 +152,7 @@ public class DocumentReportTests
     Visit(amy, Jan5);
     Visit(amy, Jan5.AddDays(7));
     Visit(amy, Jan5.AddDays(2));
-    var report = new ClientScheduleReport(null, All(), Jan5);
+    var report = new ClientScheduleReport(null, Db.All(), Jan5);
     report.Preload(CMN.Adapt.Open, Jan5, Jan5.AddDays(13));
     report.Create();
     var t = report.Pages[0].Table;
@@ -180,7 +171,7 @@ public class DocumentReportTests
     Db.Exec("insert into payment_plan(client,type,amount,coamount,payer,date) values(@p0,@p1,150,0,0,'2025-12-01')", amy.Id, (int)PayPlanOld.Type.PerWeek);
     Visit(amy, Jan5);
     Pay(amy, "2026-01-05", 120, "1001", "", 0, 0, 0);
-    var report = new SummaryBalanceReport(All(), new DateTime(2026, 1, 4), new DateTime(2026, 1, 10));
+    var report = new SummaryBalanceReport(Db.All(), new DateTime(2026, 1, 4), new DateTime(2026, 1, 10));
     report.Create();
     Assert.Single(report.Pages);
     var t = (Table)report.Pages[0].Table.GetItem(0, 2);

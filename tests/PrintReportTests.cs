@@ -25,44 +25,25 @@ public class PrintReportTests
     Db.Reset();
   }
 
-  // a child enrolled on the day given, in a group (0: none), with the columns given set
-  static ClientOld Kid(string last, string first, DateTime enrolled, uint group, string set = null, params object[] args)
-  {
-    var c = Db.Child(last, first, enrolled);
-    if (group > 0) Db.Exec("insert into ingroupinfo(client,gr,date) values(@p0,@p1,@p2)", c.Id, group, enrolled);
-    if (set != null) Db.Exec("update clients set " + set + " where id=@p" + args.Length, args.Concat(new object[] { c.Id }).ToArray());
-    return Db.Load(c.Id);
-  }
-
   static void Op(ClientOld c, int type, DateTime date, string comment = null)
   {
     Db.Exec("insert into operations(client,type,date,comment) values(@p0,@p1,@p2,@p3)", c.Id, type, date, comment);
   }
 
-  static object Field(object o, string name)
-  {
-    for (var t = o.GetType(); t != null; t = t.BaseType)
-    {
-      var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-      if (f != null) return f.GetValue(o);
-    }
-    throw new ArgumentException(name);
-  }
-
   static List<List<string>> Records(PrintReport r)
   {
-    return (List<List<string>>)Field(r, "records_");
+    return (List<List<string>>)Reflect.Field(r, "records_");
   }
 
   static List<string> Names(PrintReport r)
   {
-    return ((IEnumerable<ClientOld>)Field(r, "clients_")).Select(c => c.FullName).ToList();
+    return ((IEnumerable<ClientOld>)Reflect.Field(r, "clients_")).Select(c => c.FullName).ToList();
   }
 
   // prints the report as the preview does; returns its pages
   static Image[] Print(PrintReport r)
   {
-    var doc = (PrintDocument)Field(r, "doc_");
+    var doc = (PrintDocument)Reflect.Field(r, "doc_");
     var pc = new PreviewPrintController();
     doc.PrintController = pc;
     doc.Print();
@@ -93,45 +74,38 @@ public class PrintReportTests
     return lb;
   }
 
-  static ClientOld.List_t All()
-  {
-    var list = new ClientOld.List_t();
-    Assert.True(ClientOld.LoadAllClients(CMN.Adapt.Open, list));
-    return list;
-  }
-
   [Fact]
   public void AttendanceCountsVisitsByDayAndGoesOnToMorePages()
   {
-    var amy = Kid("Brown", "Amy", Aug3, 4, "schedule='0111110'");
-    var dan = Kid("Evans", "Dan", Aug3, 2);
+    var amy = Db.Child("Brown", "Amy", Aug3, 4, "schedule='0111110'");
+    var dan = Db.Child("Evans", "Dan", Aug3, 2);
     foreach (int d in new[] { 2, 3, 16 }) Db.Exec("insert into clientvisit(clientid,date) values(@p0,@p1)", amy.Id, new DateTime(2026, 11, d));
     foreach (int d in new[] { 2, 9 }) Db.Exec("insert into clientvisit(clientid,date) values(@p0,@p1)", dan.Id, new DateTime(2026, 11, d));
     var visits = ClientVisitFacade.Instance.Load(CMN.Adapt.Open, Nov1, new DateTime(2026, 11, 30));
 
-    var r = new AttendanceReport(null, 2026, 11, All(), visits);
+    var r = new AttendanceReport(null, 2026, 11, Db.All(), visits);
     Assert.Single(Print(r));
-    var days = (Dictionary<int, int>)Field(r, "daycounts");
+    var days = (Dictionary<int, int>)Reflect.Field(r, "daycounts");
     Assert.Equal(2, days[2]);
     Assert.Equal(1, days[9]);
     Assert.Equal(5, days.Values.Sum());
     Assert.Equal(new[] { 1, 1, 0 }, new[] { days[3], days[16], days[4] });
 
-    var preK = new AttendanceReport(GroupFacade.GetById(4), 2026, 11, All(), visits);
+    var preK = new AttendanceReport(GroupFacade.GetById(4), 2026, 11, Db.All(), visits);
     Assert.Equal(new[] { "Brown, Amy" }, Names(preK));
 
-    for (int i = 0; i < 40; i++) Kid("Kid" + i.ToString("00"), "Test", Aug3, 4);
-    r = new AttendanceReport(null, 2026, 11, All(), visits);
+    for (int i = 0; i < 40; i++) Db.Child("Kid" + i.ToString("00"), "Test", Aug3, 4);
+    r = new AttendanceReport(null, 2026, 11, Db.All(), visits);
     Assert.Equal(2, Print(r).Length);
-    Assert.Equal(42, (int)Field(r, "currentClient"));
+    Assert.Equal(42, (int)Reflect.Field(r, "currentClient"));
   }
 
   [Fact]
   public void CheckInListsThePreKChildrenOfTheWeek()
   {
-    Kid("Brown", "Amy", Aug3, 4);
-    Kid("Clark", "Ben", Aug3, 2);
-    Kid("Davis", "Cara", new DateTime(2026, 12, 1), 4);
+    Db.Child("Brown", "Amy", Aug3, 4);
+    Db.Child("Clark", "Ben", Aug3, 2);
+    Db.Child("Davis", "Cara", new DateTime(2026, 12, 1), 4);
     var r = new CheckInReport();
     r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Day, Day(new DateTime(2026, 11, 18)));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
@@ -142,7 +116,7 @@ public class PrintReportTests
   [Fact]
   public void EmergencyInformationIsOnePageOfTheChildsCard()
   {
-    var amy = Kid("Brown", "Amy", Past, 4, "MotherName='Mary Brown', sex=2, race=1, county=1, livingType=1");
+    var amy = Db.Child("Brown", "Amy", Past, 4, "MotherName='Mary Brown', sex=2, race=1, county=1, livingType=1");
     var pages = Print(new ClientEmergencyInformation(amy));
     Assert.Single(pages);
     Assert.True(Ink(pages[0]) > 500);
@@ -151,8 +125,8 @@ public class PrintReportTests
   [Fact]
   public void PhoneListHasTwoLinesForEachActiveChild()
   {
-    Kid("Brown", "Amy", Aug3, 4, "MotherName='Mary Brown', MotherPhoneH='(404)555-0101', FatherName='John Brown', FatherPhoneC='(404)555-0103', emname1='Ann Smith', emrel1='aunt', emphone1h='(404)555-0104'");
-    Kid("Clark", "Ben", new DateTime(2026, 12, 1), 2);
+    Db.Child("Brown", "Amy", Aug3, 4, "MotherName='Mary Brown', MotherPhoneH='(404)555-0101', FatherName='John Brown', FatherPhoneC='(404)555-0103', emname1='Ann Smith', emrel1='aunt', emphone1h='(404)555-0104'");
+    Db.Child("Clark", "Ben", new DateTime(2026, 12, 1), 2);
     var r = new ClientsPhoneList();
     r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Day, Day(new DateTime(2026, 11, 18)));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
@@ -166,7 +140,7 @@ public class PrintReportTests
   [Fact]
   public void ClientsScheduleListsTheActiveChildrenOverPages()
   {
-    for (int i = 0; i < 45; i++) Kid("Kid" + i.ToString("00"), "Test", Aug3, 4);
+    for (int i = 0; i < 45; i++) Db.Child("Kid" + i.ToString("00"), "Test", Aug3, 4);
     var r = new ClientsSchedule();
     r.Filter.SetTimeDepend(ReportFilter.TimeDepend.Day, Day(new DateTime(2026, 11, 18)));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
@@ -177,15 +151,15 @@ public class PrintReportTests
   [Fact]
   public void DischargeReportListsTheDischargesOfThePeriodWithTheirReason()
   {
-    var cara = Kid("Davis", "Cara", Aug3, 4, "medicaid='MC-3'");
+    var cara = Db.Child("Davis", "Cara", Aug3, 4, "medicaid='MC-3'");
     Op(cara, 2, new DateTime(2026, 11, 20), "Moved to another city");
-    var finn = Kid("Hill", "Finn", Aug3, 1);
+    var finn = Db.Child("Hill", "Finn", Aug3, 1);
     Op(finn, 2, new DateTime(2026, 6, 30), "Finished the year");
-    Kid("Brown", "Amy", Aug3, 4);
+    Db.Child("Brown", "Amy", Aug3, 4);
     var r = new DischargeReport();
     r.Filter.SetTimeDepend(Day(Nov1), Day(new DateTime(2026, 11, 30)));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
-    var rows = (IList<DBObject>)Field(r, "clients_");
+    var rows = (IList<DBObject>)Reflect.Field(r, "clients_");
     Assert.Single(rows);
     Assert.Equal("Davis", rows[0].getString("lastname"));
     Assert.Equal("Cara", rows[0].getString("firstname"));
@@ -193,7 +167,7 @@ public class PrintReportTests
     Assert.Equal("11/20/2026", DTime.ToMMddyyyy(rows[0].getDate("dcdate"), "/"));
     Assert.Single(Print(r));
 
-    for (int i = 0; i < 30; i++) Op(Kid("Kid" + i.ToString("00"), "Test", Aug3, 4), 2, new DateTime(2026, 11, 2));
+    for (int i = 0; i < 30; i++) Op(Db.Child("Kid" + i.ToString("00"), "Test", Aug3, 4), 2, new DateTime(2026, 11, 2));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     Assert.Equal(2, Print(r).Length);
   }
@@ -201,10 +175,10 @@ public class PrintReportTests
   [Fact]
   public void EligibilityChecksListOldFreeAndExpiringEligibility()
   {
-    Op(Kid("Brown", "Amy", Past, 4), 3, Today.AddDays(-60));   // F, older than 40 days
-    Op(Kid("Clark", "Ben", Past, 2), 4, Today.AddDays(-370));  // R, expired
-    Op(Kid("Evans", "Dan", Past, 2), 5, Today.AddDays(-10));   // P, valid
-    Kid("Garcia", "Eva", Past, 3);                             // none
+    Op(Db.Child("Brown", "Amy", Past, 4), 3, Today.AddDays(-60));   // F, older than 40 days
+    Op(Db.Child("Clark", "Ben", Past, 2), 4, Today.AddDays(-370));  // R, expired
+    Op(Db.Child("Evans", "Dan", Past, 2), 5, Today.AddDays(-10));   // P, valid
+    Db.Child("Garcia", "Eva", Past, 3);                             // none
     var free = new FreeEligibilityCheck();
     Assert.True(free.PreloadData(CMN.Adapt.Open));
     Assert.Equal(new[] { "1", "Brown, Amy", " " + DTime.ToMMddyyyy(Today.AddDays(-60), "/") + " " }, Records(free).Single());
@@ -222,8 +196,8 @@ public class PrintReportTests
   [Fact]
   public void ImmunizationAndAgreementReportsListWhatRunsOutAndGoOnToMorePages()
   {
-    Kid("Brown", "Amy", Past, 4, "immdate=@p0, agreementdate=@p1", Today.AddDays(7), Today.AddDays(300));
-    Kid("Clark", "Ben", Past, 2, "immdate=@p0", Today.AddDays(200));
+    Db.Child("Brown", "Amy", Past, 4, "immdate=@p0, agreementdate=@p1", Today.AddDays(7), Today.AddDays(300));
+    Db.Child("Clark", "Ben", Past, 2, "immdate=@p0", Today.AddDays(200));
     var imm = new ImmunizationReport();
     Assert.True(imm.PreloadData(CMN.Adapt.Open));
     Assert.Equal(new[] { "1", "Brown, Amy", " " + DTime.ToMMddyyyy(Today.AddDays(7), "/") + " " }, Records(imm).Single());
@@ -231,7 +205,7 @@ public class PrintReportTests
     Assert.True(agree.PreloadData(CMN.Adapt.Open));
     Assert.Equal(new[] { "1", "Clark, Ben", "  " }, Records(agree).Single());
 
-    for (int i = 0; i < 60; i++) Kid("Kid" + i.ToString("00"), "Test", Past, 4);
+    for (int i = 0; i < 60; i++) Db.Child("Kid" + i.ToString("00"), "Test", Past, 4);
     Assert.True(imm.PreloadData(CMN.Adapt.Open));
     Assert.Equal(61, Records(imm).Count);
     Assert.Equal(2, Print(imm).Length);
@@ -240,11 +214,11 @@ public class PrintReportTests
   [Fact]
   public void PaymentReportFindsEachWeeksInvoiceByItsSunday()
   {
-    var ben = Kid("Clark", "Ben", Aug3, 2);
+    var ben = Db.Child("Clark", "Ben", Aug3, 2);
     Db.Exec("insert into payment_plan(client,type,amount,coamount,payer,date) values(@p0,1,150,50,1,@p1)", ben.Id, Nov1.AddDays(1));
     Db.Exec("insert into pays(client,date,datefrom,dateto,amount,payer) values(@p0,@p1,@p1,@p2,100,0)", ben.Id, Nov1, Nov1.AddDays(6));
     Db.Exec("insert into pays(client,date,datefrom,dateto,amount,payer) values(@p0,@p1,@p1,@p2,50,1)", ben.Id, Nov1, Nov1.AddDays(6));
-    var amy = Kid("Brown", "Amy", Aug3, 4);
+    var amy = Db.Child("Brown", "Amy", Aug3, 4);
 
     var invoices = WeeklyInvoice.DateDict_t.Generate(Nov1.AddDays(14), ben);
     Assert.All(invoices.Keys, k => Assert.Equal(DayOfWeek.Sunday, k.DayOfWeek));
@@ -255,8 +229,8 @@ public class PrintReportTests
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     Assert.Equal(new[] { "Brown, Amy", "Clark, Ben" }, Names(r));
     Assert.Single(Print(r));
-    Assert.Equal(400.0, (double)Field(r, "totalNeed")); // two weeks of 150 + 50
-    Assert.Equal(150.0, (double)Field(r, "totalPaid"));
+    Assert.Equal(400.0, (double)Reflect.Field(r, "totalNeed")); // two weeks of 150 + 50
+    Assert.Equal(150.0, (double)Reflect.Field(r, "totalPaid"));
 
     var fp = new FlowLayoutPanel();
     var cb = new CheckBox();
@@ -273,8 +247,8 @@ public class PrintReportTests
   [Fact]
   public void RosterMarksTheEligibilityAndTakesTwentyFiveChildrenAPage()
   {
-    Op(Kid("Brown", "Amy", Aug3, 4, "d_birth=@p0", new DateTime(2021, 5, 17)), 3, Aug3);
-    Op(Kid("Clark", "Ben", Aug3, 2), 4, Aug3);
+    Op(Db.Child("Brown", "Amy", Aug3, 4, "d_birth=@p0", new DateTime(2021, 5, 17)), 3, Aug3);
+    Op(Db.Child("Clark", "Ben", Aug3, 2), 4, Aug3);
     var r = new RosterForm();
     var month = new DateTimePicker();
     month.Value = new DateTime(2026, 11, 18);
@@ -285,7 +259,7 @@ public class PrintReportTests
     Assert.Equal(new[] { "Brown, Amy", "05/17/2021", " ", " ", "08/03/2026", "", "V", " ", " " }, rows[0]);
     Assert.Equal(new[] { " ", "V", " " }, rows[1].Skip(6));
 
-    for (int i = 0; i < 28; i++) Kid("Kid" + i.ToString("00"), "Test", Aug3, 4);
+    for (int i = 0; i < 28; i++) Db.Child("Kid" + i.ToString("00"), "Test", Aug3, 4);
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     Assert.Equal(2, Print(r).Length);
     Assert.Equal(30, Records(r).Count);
@@ -294,8 +268,8 @@ public class PrintReportTests
   [Fact]
   public void ScheduleChangesAndServiceAgreementsPrintAPageForEachChosenChild()
   {
-    var amy = Kid("Brown", "Amy", Aug3, 4);
-    var ben = Kid("Clark", "Ben", Aug3, 2);
+    var amy = Db.Child("Brown", "Amy", Aug3, 4);
+    var ben = Db.Child("Clark", "Ben", Aug3, 2);
     var changes = new ScheduleChanges();
     changes.Filter.SetClientDepend(Chosen(amy, ben));
     Assert.True(changes.PreloadData(CMN.Adapt.Open));
@@ -319,7 +293,7 @@ public class PrintReportTests
   [Fact]
   public void PdfPageIsDrawnOnThePageImageNotOnThePrinter()
   {
-    Kid("Brown", "Amy", Past, 4, "immdate=@p0", Today);
+    Db.Child("Brown", "Amy", Past, 4, "immdate=@p0", Today);
     var r = new ImmunizationReport();
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     var printer = new Bitmap(850, 1100);
