@@ -43,17 +43,21 @@ public class ClientsFormTests
   }
 
   [Fact]
-  public void ANewChildIsSavedAndListed()
+  public void ANewChildIsSavedListedAndReachedFromTheCardWhenAllIsChosenBefore()
   {
+    var amy = Db.Child("Adams", "Amy", DateTime.Today.AddDays(-10));
     using (var form = new ClientsForm())
     {
+      ((RadioButton)Reflect.Field(form, "rbAll")).Checked = true;
       ((TextBox)Reflect.Field(form, "teLastName")).Text = "Cole";
       ((TextBox)Reflect.Field(form, "teFirstName")).Text = "Cara";
-      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "btnNew_Click", EventArgs.Empty), card => card.Close());
-      Assert.Equal(new[] { "Cole, Cara" }, Names(form));
+      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "btnNew_Click", EventArgs.Empty), card =>
+      {
+        Assert.Equal(amy.Id, Convert.ToUInt32(ClientFormTests.NavButton(card, "btnPriorClient").Tag));
+        card.Close();
+      });
+      Assert.Equal(new[] { "Adams, Amy", "Cole, Cara" }, Names(form));
     }
-    var all = new ClientOld.List_t();
-    ClientOld.LoadAllClients(CMN.Adapt.Open, all);
-    Assert.Equal("Cole, Cara", all.Single().FullName);
+    Assert.Equal("Cole, Cara", Db.All().Single(c => c.Id != amy.Id).FullName);
   }
 }

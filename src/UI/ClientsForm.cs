@@ -87,6 +87,7 @@ namespace UI
             string error = "";
             if (client.Create(CMN.Adapt.Open, null, ref error))
             {
+                if (rbAll.Checked) RefreshClients();
                 rbAll.Checked = true;
                 OpenClient(client.Id);
             }
