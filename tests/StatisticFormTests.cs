@@ -47,6 +47,19 @@ public class StatisticFormTests
   }
 
   [Fact]
+  public void MonthlyPickupWithNoChildChosenAsksForOneAndMakesNoReport()
+  {
+    var f = new StatisticForm(2026, 1);
+    Select(f, "Monthly Pickup Report");
+    ClientFormTests.OnDialog<Form>(() => Reflect.Call(f, "btnPreview_Click", EventArgs.Empty), m =>
+    {
+      Assert.IsNotType<PrintPreviewDialog>(m);
+      m.Close();
+    });
+    Assert.Null(f.CreateReport());
+  }
+
+  [Fact]
   public void PreKSignInSheetShowsTheWeekOfTheDay()
   {
     var amy = DocumentReportTests.Child("Brown", "Amy", 4);

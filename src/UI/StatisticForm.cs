@@ -81,8 +81,8 @@ namespace TELBELIA.ChildCare
                 return r;
             });
             Add("Summary Balance Report", Inputs.Interval, f => new SummaryBalanceReport(AllClients(), f.DateFrom.Date, f.DateTo.Date));
-            Add("Monthly Pickup Report", Inputs.Month | Inputs.Children, f => new MonthlyPickupReport(Adapt.Open, f.Month.Date, f.SelectedClients[0].Id, true));
-            Add("Monthly DropOff Report", Inputs.Month | Inputs.Children, f => new MonthlyDropOffReport(Adapt.Open, f.Month.Date, f.SelectedClients[0].Id, true));
+            Add("Monthly Pickup Report", Inputs.Month | Inputs.Children, f => f.SelectedClients.Count == 0 ? null : new MonthlyPickupReport(Adapt.Open, f.Month.Date, f.SelectedClients[0].Id, true));
+            Add("Monthly DropOff Report", Inputs.Month | Inputs.Children, f => f.SelectedClients.Count == 0 ? null : new MonthlyDropOffReport(Adapt.Open, f.Month.Date, f.SelectedClients[0].Id, true));
             Add(Inputs.Day, () => new SignInReport(SignInReportType.PreK));
             Add(Inputs.Day, () => new SignInReport(SignInReportType.Caps));
             Add(Inputs.Children, () => new ScheduleChanges());
@@ -149,7 +149,9 @@ namespace TELBELIA.ChildCare
         {
             object report = CreateReport();
             IReportWithFilter filtered = report as IReportWithFilter;
-            if (filtered == null)
+            if (report == null)
+                MessageBox.Show("Choose a child for this report.");
+            else if (filtered == null)
                 ((Document)report).Preview();
             else if (filtered.PreloadData(Adapt.Open))
             {
