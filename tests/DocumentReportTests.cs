@@ -153,7 +153,7 @@ public class DocumentReportTests
     Visit(amy, Jan5.AddDays(7));
     Visit(amy, Jan5.AddDays(2));
     var report = new ClientScheduleReport(null, Db.All(), Jan5);
-    report.Preload(CMN.Adapt.Open, Jan5, Jan5.AddDays(13));
+    report.Preload(CMN.Adapt.Open, Jan5, Jan5.AddDays(11)); // two Mondays, one Saturday
     report.Create();
     var t = report.Pages[0].Table;
     Assert.Equal("Brown, Amy", t.GetItem(0, 1).Text);

@@ -21,7 +21,7 @@ namespace Reports
             for (DateTime d = from; d <= to; d = d.AddDays(1))
             { 
                 // !!! 0 -> Sunday
-                int days = (int)(d.DayOfWeek + 1) % 7;
+                int days = (int)(d.DayOfWeek + 6) % 7;
                 totalWeeks[days]++;
             }
 
