@@ -27,9 +27,8 @@ namespace TELBELIA
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 UI.MainForm.OpenMessageId = RegisterWindowMessage("ChildCare.Open");
-                bool first;
-                running = new Mutex(true, "ChildCare.Running", out first);
-                if (!first)
+                running = new Mutex(false, "ChildCare.Running");
+                if (!running.WaitOne(3000)) // a Restart's old process lets go of it as it ends
                 {
                     PostMessage((IntPtr)0xffff, UI.MainForm.OpenMessageId, IntPtr.Zero, IntPtr.Zero); // HWND_BROADCAST
                     return;
@@ -40,7 +39,8 @@ namespace TELBELIA
             Company.Init();
             if (new UI.LoginForm().ShowDialog() == DialogResult.OK)
                 Application.Run(new UI.MainForm());
-            GC.KeepAlive(running);
+            if (running != null)
+                running.ReleaseMutex();
         }
     }
 }
