@@ -31,6 +31,7 @@ public static class PdfService
                 MessageBox.Show("Can not save " + dialog.FileName + ": " + ex.Message);
             }
         }
+        dialog.Dispose();
         if (disposePages)
         {
             foreach (Image page in pages) page.Dispose();
@@ -51,8 +52,9 @@ public static class PdfService
             page.Width = XUnit.FromPoint(image.Width * dpi / image.HorizontalResolution);
             page.Height = XUnit.FromPoint(image.Height * dpi / image.VerticalResolution);
             using (XGraphics gfx = XGraphics.FromPdfPage(page))
+            using (XImage pageImage = XImage.FromStream(ms))
             {
-                gfx.DrawImage(XImage.FromStream(ms), 0, 0, page.Width.Point, page.Height.Point);
+                gfx.DrawImage(pageImage, 0, 0, page.Width.Point, page.Height.Point);
             }
         }
         pdf.Save(path);

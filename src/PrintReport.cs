@@ -140,6 +140,7 @@ public class PrintReport: IReportWithFilter
             pg.Clear(Color.White);
             PrintPage(e, pg);
             pg.Save();
+            pg.Dispose();
             pageImages_.Add(pageImage);
         }
        else if (PrintToImage &&!doc_.PrintController.IsPreview)
@@ -169,6 +170,7 @@ public class PrintReport: IReportWithFilter
                 pg.PageUnit = GraphicsUnit.Inch;
                 pg.Clear(Color.White);
                 PrintPage(e, pg);
+                pg.Dispose();
                 images_.Add(currentPage);
             }
         }
@@ -192,6 +194,8 @@ public class PrintReport: IReportWithFilter
             var imgSourceTo = new RectangleF(0, 0, currentPage.Width, currentPage.Height);
             e.Graphics.DrawImage(currentPage, imageRect, imgSourceTo, GraphicsUnit.Pixel);
             e.Graphics.Flush();            
+            pg.Dispose();
+            currentPage.Dispose();
         }
         else
         {
@@ -212,7 +216,8 @@ public class PrintReport: IReportWithFilter
     {
         LineString ls = new LineString(text, style);
         StringFormat sf = new StringFormat();
-        return e.Graphics.MeasureString(ls.Text, ls.Font, new PointF(), sf);
+        using (Font font = ls.Font)
+            return e.Graphics.MeasureString(ls.Text, font, new PointF(), sf);
     }
     public virtual void PrintString(
         PrintPageEventArgs e, string text, string style, RectangleF rect, ref SizeF size)
@@ -282,10 +287,12 @@ public class PrintReport: IReportWithFilter
             }
         }
         PointF pt = new PointF(rect.X, rect.Y);
-        size = e.Graphics.MeasureString(ls.Text, ls.Font, rect.Size, sf);
+        using (Font font = ls.Font)
+            size = e.Graphics.MeasureString(ls.Text, font, rect.Size, sf);
         if (!onlysize)
         {
-            e.Graphics.DrawString(ls.Text, ls.Font, ls.DrawBrush, rect, sf);
+            using (Font font = ls.Font)
+                e.Graphics.DrawString(ls.Text, font, ls.DrawBrush, rect, sf);
         }
     }
     public virtual void PrintPage(PrintPageEventArgs e)

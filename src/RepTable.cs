@@ -234,7 +234,8 @@ namespace RepTable
                 Color back = GetColor("cellBackColor", Color.Empty);
                 if (back != Color.Empty)
                 {
-                    g.FillRectangle(new SolidBrush(back), rec);
+                    using (Brush b = new SolidBrush(back))
+                        g.FillRectangle(b, rec);
                 }
                 if (Table != null)
                 {
@@ -247,12 +248,14 @@ namespace RepTable
                 {
                     // a box as high as a line, marked V when checked
                     float side = MeasureText("V", CellFont, 0, Format(0)).Height;
-                    g.DrawRectangle(new Pen(Color.Black, 0.01f), inner.X, inner.Y, side, side);
+                    using (Pen pen = new Pen(Color.Black, 0.01f))
+                        g.DrawRectangle(pen, inner.X, inner.Y, side, side);
                     if (Check == true)
                     {
                         StringFormat cf = new StringFormat();
                         cf.Alignment = StringAlignment.Center;
-                        DrawText(g, "V", new Font(CellFont, FontStyle.Bold), Brushes.Black, new RectangleF(inner.X, inner.Y, side, side), cf);
+                        using (Font bold = new Font(CellFont, FontStyle.Bold))
+                            DrawText(g, "V", bold, Brushes.Black, new RectangleF(inner.X, inner.Y, side, side), cf);
                     }
                     return;
                 }
@@ -270,10 +273,12 @@ namespace RepTable
                 Color tback = GetColor("backColor", Color.Empty);
                 if (tback != Color.Empty)
                 {
-                    g.FillRectangle(new SolidBrush(tback), inner.X, inner.Y + dy, inner.Width, sz.Height);
+                    using (Brush b = new SolidBrush(tback))
+                        g.FillRectangle(b, inner.X, inner.Y + dy, inner.Width, sz.Height);
                 }
                 RectangleF tr = new RectangleF(inner.X, inner.Y + dy, inner.Width, Math.Max(inner.Height, sz.Height));
-                DrawText(g, Text, CellFont, new SolidBrush(GetColor("fontColor", Color.Black)), tr, fmt);
+                using (Brush b = new SolidBrush(GetColor("fontColor", Color.Black)))
+                    DrawText(g, Text, CellFont, b, tr, fmt);
             }
         }
 
@@ -578,10 +583,10 @@ namespace RepTable
         }
         private static void DrawBorders(Graphics g, RectangleF r, float top, float bottom, float left, float right)
         {
-            if (top > 0) g.DrawLine(BorderPen(top), r.Left, r.Top, r.Right, r.Top);
-            if (bottom > 0) g.DrawLine(BorderPen(bottom), r.Left, r.Bottom, r.Right, r.Bottom);
-            if (left > 0) g.DrawLine(BorderPen(left), r.Left, r.Top, r.Left, r.Bottom);
-            if (right > 0) g.DrawLine(BorderPen(right), r.Right, r.Top, r.Right, r.Bottom);
+            if (top > 0) using (Pen p = BorderPen(top)) g.DrawLine(p, r.Left, r.Top, r.Right, r.Top);
+            if (bottom > 0) using (Pen p = BorderPen(bottom)) g.DrawLine(p, r.Left, r.Bottom, r.Right, r.Bottom);
+            if (left > 0) using (Pen p = BorderPen(left)) g.DrawLine(p, r.Left, r.Top, r.Left, r.Bottom);
+            if (right > 0) using (Pen p = BorderPen(right)) g.DrawLine(p, r.Right, r.Top, r.Right, r.Bottom);
         }
         private static Pen BorderPen(float w)
         {

@@ -107,7 +107,7 @@ public abstract class BaseElement
             foreach (string ss in p)
             {
                 string[] pp = ss.Split(new char[] { ':' }, StringSplitOptions.None);
-                values_[pp[0]] = pp[1];
+                if (pp.Length > 1) values_[pp[0]] = pp[1];
             }
         }
     }
@@ -172,7 +172,7 @@ public abstract class BaseElement
             float sz = 10;
             if (values_.ContainsKey("fontSize"))
             {
-                sz = Convert.ToSingle(values_["fontSize"]);
+                sz = Global.ToSingle(values_["fontSize"]);
             }
             else if (parent_ != null)
             {
@@ -241,8 +241,10 @@ public class CheckElement : BaseElement
         StringFormat fmt = new StringFormat();
         fmt.Alignment = StringAlignment.Center;
         RectangleF display = new RectangleF(rec.Location, area);
-        g.DrawString(s, Font, DrawBrush, display, fmt );
-        g.DrawRectangle(new Pen(DrawBrush, 0.01f), display.X, display.Y, display.Width, display.Height);
+        using (Font font = Font)
+            g.DrawString(s, font, DrawBrush, display, fmt );
+        using (Pen pe = new Pen(DrawBrush, 0.01f))
+            g.DrawRectangle(pe, display.X, display.Y, display.Width, display.Height);
         real = new RectangleF(display.Location, display.Size);
     }
     public override SizeF HintSize(Graphics g, SizeF area)
@@ -252,7 +254,9 @@ public class CheckElement : BaseElement
         string s = (checked_) ? "V" : " ";
         StringFormat fmt = new StringFormat();
         fmt.Alignment = StringAlignment.Center;
-        SizeF res = g.MeasureString(s, Font, hmaxsz, fmt );
+        SizeF res;
+        using (Font font = Font)
+            res = g.MeasureString(s, font, hmaxsz, fmt );
         res.Width = res.Height;
         if (minSize.Width != 0 && minSize.Width > res.Width)
         {
@@ -277,13 +281,16 @@ public class StringElement : BaseElement
     {
         RectangleF real_rec = new RectangleF(rec.X, rec.Y, rec.Width, rec.Height);
         SizeF area = HintSize(g, real_rec.Size);
-        g.DrawString(text_, Font, DrawBrush, new RectangleF(real_rec.Location, area), Format);
+        using (Font font = Font)
+            g.DrawString(text_, font, DrawBrush, new RectangleF(real_rec.Location, area), Format);
         real = new RectangleF(real_rec.Location, area);
     }
     public override SizeF HintSize(Graphics g, SizeF area)
     {
         SizeF hmaxsz = HintMaxSize(area);
-        SizeF res = g.MeasureString(text_, Font, hmaxsz, Format);
+        SizeF res;
+        using (Font font = Font)
+            res = g.MeasureString(text_, font, hmaxsz, Format);
         if (minSize.Width != 0 && minSize.Width > res.Width)
         {
             res.Width = minSize.Width;
@@ -356,7 +363,7 @@ public class RowElement : BaseElement
         if( mborder > 0 )
         {
             float xx = real.Left;
-            Pen pe = new Pen(DrawBrush, mborder);
+            using (Pen pe = new Pen(DrawBrush, mborder))
             for (int z = 0; z < middleBorders.Count-1; z++) // last border must be out of area
             {
                 float xp = middleBorders[z];
@@ -366,8 +373,8 @@ public class RowElement : BaseElement
         mborder = OuterBorderWidth;
         if (mborder > 0)
         {
-            Pen pe = new Pen(DrawBrush, mborder);
-            g.DrawRectangle(pe, real.X, real.Y, real.Width, real.Height);
+            using (Pen pe = new Pen(DrawBrush, mborder))
+                g.DrawRectangle(pe, real.X, real.Y, real.Width, real.Height);
         }
     }
     public override SizeF HintSize(Graphics g, SizeF area)
@@ -429,7 +436,7 @@ public class ColumnElement : BaseElement
         if (mborder > 0)
         {
             float yy = real.Top;
-            Pen pe = new Pen(DrawBrush, mborder);
+            using (Pen pe = new Pen(DrawBrush, mborder))
             for (int z = 0; z < middleBorders.Count-1; z++) // last border must be out of area
             {
                 float yp = middleBorders[z];
@@ -439,8 +446,8 @@ public class ColumnElement : BaseElement
         mborder = OuterBorderWidth;
         if (mborder > 0)
         {
-            Pen pe = new Pen(DrawBrush, mborder);
-            g.DrawRectangle(pe, real.X, real.Y, real.Width, real.Height);
+            using (Pen pe = new Pen(DrawBrush, mborder))
+                g.DrawRectangle(pe, real.X, real.Y, real.Width, real.Height);
         }
     }
     public override SizeF HintSize(Graphics g, SizeF area)
@@ -501,7 +508,7 @@ public class Element
             foreach (string ss in p)
             {
                 string[] pp = ss.Split(new char[] { ':' }, StringSplitOptions.None);
-                values_[pp[0]] = pp[1];
+                if (pp.Length > 1) values_[pp[0]] = pp[1];
             }
         }
     }
@@ -510,10 +517,10 @@ public class Element
         if (File.Exists(path))
         {
             string allText = File.ReadAllText(path);
-            XmlTextReader xtr = new XmlTextReader(allText, XmlNodeType.Element, null);
+            XmlTextReader xtr = new XmlTextReader(new StringReader(allText));
             xtr.XmlResolver = null;
             bool ret = false;
-            if (xtr.Read())
+            if (xtr.MoveToContent() == XmlNodeType.Element)
             {
                 ret = ReadXML(xtr, rep);
             }
@@ -538,7 +545,7 @@ public class Element
             }
         }
         ReadCustomXML(r);
-        if (r.NodeType == XmlNodeType.EndElement && r.Name == name_)
+        if (r.IsEmptyElement || (r.NodeType == XmlNodeType.EndElement && r.Name == name_))
         {
             return true;
         }
@@ -593,7 +600,7 @@ public class Element
         string sz = (values_.ContainsKey(name)) ? values_[name] : "";
         if (sz.Length > 0)
         {
-            return Convert.ToSingle(sz);
+            return Global.ToSingle(sz);
         }
         return def;
     }
@@ -734,7 +741,7 @@ public class Element
             float sz = 10;
             if (values_.ContainsKey("fontSize"))
             {
-                sz = Convert.ToSingle(values_["fontSize"]);
+                sz = Global.ToSingle(values_["fontSize"]);
             }
             else if (parent_ != null)
             {

@@ -313,6 +313,17 @@ public class PrintReportTests
   }
 
   [Fact]
+  public void ReportXmlReadsADeclarationEmptyElementsAndStylesWithABlankPart()
+  {
+    string path = System.IO.Path.GetTempFileName();
+    System.IO.File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<report style=\"fontSize:12; \"><text/><text>Total</text></report>");
+    var report = new Element("");
+    Assert.True(report.LoadXML(path, new ReportData()));
+    Assert.Equal(12f, report.FontSize);
+    Assert.Equal(new[] { "", "Total" }, report.Children.Select(c => ((LineString)c).Text));
+  }
+
+  [Fact]
   public void TableSharesTheWidthLeftAndHeightensRowsToTheirText()
   {
     var g = Graphics.FromImage(new Bitmap(10, 10));

@@ -47,6 +47,7 @@ namespace TELBELIA.Report.PrintService.Common
             preview.Document = CreatePrintDocument();
             preview.WindowState = FormWindowState.Maximized;
             ShowPreview(preview);
+            preview.Dispose();
         }
 
         // shows the preview; its print button prints the document. Mono's button does nothing (a ToolBar;
