@@ -162,6 +162,11 @@ public class DocumentReportTests
     Assert.Equal("1", t.GetItem(4, 1).Text);
     Assert.Equal("Average", t.GetItem(0, 2).Text);
     Assert.Equal("1", t.GetItem(2, 2).Text);
+
+    var beforeAnyone = new ClientScheduleReport(null, Db.All(), Jan5.AddYears(-1));
+    beforeAnyone.Preload(CMN.Adapt.Open, Jan5, Jan5.AddDays(11));
+    beforeAnyone.Create();
+    Assert.Empty(beforeAnyone.Pages);
   }
 
   [Fact]
@@ -181,7 +186,7 @@ public class DocumentReportTests
     Assert.Equal("$120", t.GetItem(4, 1).Text);
     Assert.Equal("120", t.GetItem(5, 1).Text);
     Assert.Equal("Total", t.GetItem(0, 2).Text);
-    Assert.Equal("-30", t.GetItem(8, 2).Text);
+    Assert.Equal("-30", t.GetItem(9, 2).Text);
   }
 
   static void Signs(ClientOld c, int type)

@@ -225,12 +225,16 @@ public class PrintReportTests
     Assert.True(invoices.ContainsKey(Nov1));
 
     var r = new PaymentReport();
-    r.Filter.SetTimeDepend(Day(Nov1.AddDays(3)), Day(Nov1.AddDays(14)));
+    r.Filter.SetTimeDepend(Day(Nov1.AddDays(3)), Day(Nov1.AddDays(13)));
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     Assert.Equal(new[] { "Brown, Amy", "Clark, Ben" }, Names(r));
     Assert.Single(Print(r));
     Assert.Equal(400.0, (double)Reflect.Field(r, "totalNeed")); // two weeks of 150 + 50
     Assert.Equal(150.0, (double)Reflect.Field(r, "totalPaid"));
+    r.Filter.SetTimeDepend(Day(Nov1.AddDays(1)), Day(Nov1.AddDays(6))); // one week, Monday to Saturday
+    Assert.True(r.PreloadData(CMN.Adapt.Open));
+    Print(r);
+    Assert.Equal(200.0, (double)Reflect.Field(r, "totalNeed"));
 
     var fp = new FlowLayoutPanel();
     var cb = new CheckBox();
@@ -249,6 +253,7 @@ public class PrintReportTests
   {
     Op(Db.Child("Brown", "Amy", Aug3, 4, "d_birth=@p0", new DateTime(2021, 5, 17)), 3, Aug3);
     Op(Db.Child("Clark", "Ben", Aug3, 2), 4, Aug3);
+    Op(Db.Child("Davis", "Dan", new DateTime(2026, 9, 1), 2), 2, new DateTime(2026, 10, 15)); // enrolled and gone inside the year
     var r = new RosterForm();
     var month = new DateTimePicker();
     month.Value = new DateTime(2026, 11, 18);
@@ -258,11 +263,12 @@ public class PrintReportTests
     var rows = Records(r);
     Assert.Equal(new[] { "Brown, Amy", "05/17/2021", " ", " ", "08/03/2026", "", "V", " ", " " }, rows[0]);
     Assert.Equal(new[] { " ", "V", " " }, rows[1].Skip(6));
+    Assert.Equal(new[] { "Davis, Dan", "09/01/2026", "10/15/2026" }, new[] { rows[2][0], rows[2][4], rows[2][5] });
 
     for (int i = 0; i < 28; i++) Db.Child("Kid" + i.ToString("00"), "Test", Aug3, 4);
     Assert.True(r.PreloadData(CMN.Adapt.Open));
     Assert.Equal(2, Print(r).Length);
-    Assert.Equal(30, Records(r).Count);
+    Assert.Equal(31, Records(r).Count);
   }
 
   [Fact]

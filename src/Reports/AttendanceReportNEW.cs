@@ -224,7 +224,8 @@ namespace Reports
                     if (OutSignature == "" || OutSignature == null) return null;
                     var imageBytes = Convert.FromBase64String(OutSignature);
                     var ms = new System.IO.MemoryStream(imageBytes);
-                    var i = Image.FromStream(ms);
+                    Image i;
+                    using (var read = Image.FromStream(ms)) i = new Bitmap(read);
                     ms.Close();
                     return i;
                 }
@@ -248,7 +249,8 @@ namespace Reports
                 if (OutSignature == "" || OutSignature == null) return null;
                 var imageBytes = Convert.FromBase64String(OutSignature);
                 var ms = new System.IO.MemoryStream(imageBytes);
-                var i = Image.FromStream(ms);
+                Image i;
+                using (var read = Image.FromStream(ms)) i = new Bitmap(read);
                 ms.Close();
                 return i;
             }
@@ -406,9 +408,10 @@ namespace Reports
                                 OutSignature = signs[c.ClientId][dt].Signature;
                                 table.Add(columnNum, rowNum, new object[] { tdIn, styleData });
 
-                                if (OutImage != null)
+                                Image outImage = OutImage;
+                                if (outImage != null)
                                 {
-                                    tdOut = new Img(OutImage);
+                                    tdOut = new Img(outImage);
                                     tdOut.WidthPolicy = Item.SizePolicy.Percent100InCell;
                                     tdOut.HeightPolicy = Item.SizePolicy.Percent100InCell;
                                     table.Add(columnNum + 1, rowNum, new object[] { tdOut });

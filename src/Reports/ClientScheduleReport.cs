@@ -93,6 +93,7 @@ namespace Reports
                 p.Table.SetBorder(p.Table.Rows.Count - 1, RectangleStyle.Border.All, 0.01f);
             }
 
+            if (p == null) return;
             int lastRow = p.Table.Rows.Count;
             p.Table.Add(0, lastRow, "Average", center.Resize(2f).Bold, 2);
             for (int i = 0; i < 7; ++i)

@@ -111,7 +111,7 @@ namespace Reports
                     table2.GetCell(k, i + 1).outerBorderWidth = 0.01f;
                     table2.Columns[k].AdjustWidthByCell(i + 1, e.Graphics);
                 }
-                table2.Rows[i].Height = rowHeight;
+                table2.Rows[i + 1].Height = rowHeight;
             }
 
             table.Print(e.Graphics, ref result);
@@ -238,7 +238,7 @@ namespace Reports
                     table2.GetCell(k, i + 1).outerBorderWidth = 0.01f;
                     table2.Columns[k].AdjustWidthByCell(i + 1, e.Graphics);
                 }
-                table2.Rows[i].Height = rowHeight;
+                table2.Rows[i + 1].Height = rowHeight;
             }
 
             table.Print(e.Graphics, ref result);

@@ -92,7 +92,7 @@ namespace Reports {
                     t.GetCell(n, k + 1).outerBorderWidth = 0.01f;
                     t.Columns[n].AdjustWidthByCell(k+1, e.Graphics);
                 }
-                t.Rows[k].Height = rowHeight;
+                t.Rows[k + 1].Height = rowHeight;
             }
             rt.Print(e.Graphics, ref lastbounds);
             if (records_.Count - currentClient > maxl) {

@@ -48,7 +48,8 @@ namespace Reports
                         return null;
                     var bmp = Convert.FromBase64String(OutSignature);
                     var ms = new MemoryStream(bmp);
-                    var res = Image.FromStream(ms);
+                    Image res;
+                    using (var read = Image.FromStream(ms)) res = new Bitmap(read);
                     ms.Close();
                     return res;
                 }
@@ -177,14 +178,14 @@ namespace Reports
                         table.Add(5, i, img);
                     }
                 }
-            }
-            for (var i = 0; i < table.Rows.Count; i++)
-            {
-                for (var j = 0; j < table.Columns.Count; j++)
+                for (var r = 0; r < table.Rows.Count; r++)
                 {
-                    table.GetItem(j, i).CellStyle.outerBorderWidth_ = 0.01f;
+                    for (var j = 0; j < table.Columns.Count; j++)
+                    {
+                        table.GetItem(j, r).CellStyle.outerBorderWidth_ = 0.01f;
+                    }
+                    table.Rows[r].Height = 0.5f;
                 }
-                table.Rows[i].Height = 0.5f;
             }
         }
 

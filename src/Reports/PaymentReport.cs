@@ -34,7 +34,7 @@ namespace Reports
 
 			dt_ = Filter.DateFrom.Date;
 			dt_ = dt_.AddDays( -(int)dt_.DayOfWeek );
-			weeks_ = (int)(Filter.DateTo.Date - dt_).Days/7;
+			weeks_ = (int)(Filter.DateTo.Date - dt_).Days/7 + 1;
 
 			invoices_.Clear();
 			paidAmount.Clear();

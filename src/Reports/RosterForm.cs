@@ -100,7 +100,7 @@ namespace Reports
 							end = ps[1];
 						}
 						else if( ps[0].Date <= de
-						         && (ps[1] == null || ps[1].Date >= de) )
+						         && (ps[1] == null || ps[1].Date >= ds) )
 						{
 							s = ps[0];
 							end = ps[1];

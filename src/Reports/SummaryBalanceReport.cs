@@ -73,6 +73,7 @@ namespace Reports
 			float allCheck = 0;
 			float allCard = 0;
 			float allCash = 0;
+			float allCert = 0;
 
 			int nVisits = 0;
 
@@ -142,6 +143,7 @@ namespace Reports
                 allCheck += weekCheck;
                 allCard += weekCard;
                 allCash += weekCash;
+                allCert += weekCert;
 
                 allPaid += weekPaid;
                 nVisits += nclientVisits;
@@ -157,6 +159,7 @@ namespace Reports
                 datarow.Add(weekCheck.ToString());
                 datarow.Add(weekCard.ToString());
                 datarow.Add(weekCash.ToString());
+                datarow.Add(weekCert.ToString());
                 datarow.Add(allBalance.ToString());
 
                 list.Add(datarow);
@@ -165,7 +168,7 @@ namespace Reports
 			List<String> total = new List<String>();
 
             total.AddRange(new String[] { "Total", allPlan.ToString(), nVisits.ToString(), allDue.ToString(), allPaid.ToString(), 
-                allCheck.ToString(), allCard.ToString(), allCash.ToString(), allBalance.ToString() });
+                allCheck.ToString(), allCard.ToString(), allCash.ToString(), allCert.ToString(), allBalance.ToString() });
 			list.Add(total);
 
             // print			
@@ -189,7 +192,7 @@ namespace Reports
 
 				table = page.Table.AppendTable();
 				table.Append("Period", styleBold, "Plan", styleBold,
-					 "Visits", styleBold, "Due", "Paid", "Check",  "Card", "Cash", "Balance", styleBold);
+					 "Visits", styleBold, "Due", "Paid", "Check",  "Card", "Cash", "Credit", "Balance", styleBold);
 
 				for (int rowOffset = i; rowOffset < i + rowsPerPage && rowOffset < list.Count; rowOffset++)
 				{
