@@ -694,7 +694,7 @@ public class ClientOld : IdObject<ClientOld>
         operations_.Add(op);
       }
     }
-    return true;
+    return bretn;
   }
 }
 

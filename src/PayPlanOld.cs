@@ -180,7 +180,7 @@ public class PayPlanOld : IdObject<PayPlanOld>
         {
             string text = string.Format("${0} ", Amount);
             if (PayerId != 0)
-                text += string.Format(", {1}: ${0}", Amount, PayerFacade.GetById(PayerId).Name);
+                text += string.Format(", {1}: ${0}", CoAmount, PayerFacade.GetById(PayerId).Name);
             return text;
         }
     }

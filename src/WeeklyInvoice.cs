@@ -189,7 +189,7 @@ public class WeeklyInvoice
                         float leftamount = 0;
                         float leftpayeramount = 0;
                         List<WeeklyInvoice> invs = new List<WeeklyInvoice>();
-                        for (DateTime date = p.DateFrom.Date; date <= p.DateTo.Date; date = date.AddDays(7))
+                        for (DateTime date = p.DateFrom.Date.AddDays(-(int)p.DateFrom.Date.DayOfWeek); date <= p.DateTo.Date; date = date.AddDays(7))
                         {
                             WeeklyInvoice invoice = ret.Get(date);
                             if (invoice != null && !invs.Contains(invoice))
@@ -267,7 +267,7 @@ public class WeeklyInvoice
             {
                 ret += v;
             }
-            return ret;
+            return (float)Math.Round(ret, 2);
         }
     }
     public float BalanceClient
@@ -465,7 +465,7 @@ public class WeeklyPayment : IdObject<WeeklyPayment>
 
     static public bool LoadList(IDbConnection conn, DateTime serviceDateFrom, DateTime serviceDateTo, uint client, List_t result)
     {
-        string q = "select * from pays where ((datefrom >= {0}  and datefrom <= {1}) or (dateto >={0} and dateto <= {1}) or (datefrom >= {0} and datefrom <= {1}) or (dateto >= {0} and dateto <= {1})) and client = {2}";
+        string q = "select * from pays where ((datefrom >= {0}  and datefrom <= {1}) or (dateto >={0} and dateto <= {1}) or (datefrom <= {0} and dateto >= {1})) and client = {2}";
         q = String.Format(q, SqlMacros.SqlValue(serviceDateFrom), SqlMacros.SqlValue(serviceDateTo), client);
         return LoadList(SqlMacros.QueryCommand(q, conn, null), result, null);
     }

@@ -27,10 +27,11 @@ public class Sql
 
   public static bool LoadList<T>(IDbCommand cmd, List<T> results, Sql.MemberInitializer<T> initializer = null) where T : Sql.BaseObject<T>, new()
   {
+    IDataReader r = null;
     try
     {
       List<T> tmp = new List<T>();
-      IDataReader r = cmd.ExecuteReader();
+      r = cmd.ExecuteReader();
       while (r.Read())
       {
         T t = new T();
@@ -52,6 +53,7 @@ public class Sql
     }
     catch (Exception ex)
     {
+      if (r != null) r.Close();
     }
     return false;
   }
@@ -135,7 +137,10 @@ public class Sql
             return false;
         }
         else
+        {
+          r.Close();
           return false;
+        }
       }
       else
       {
@@ -254,7 +259,6 @@ public class Sql
     else
     {
       tran.Rollback();
-      error = query + "\nerror: " + error;
       return false;
     }
   }
@@ -469,10 +473,10 @@ public class Sql
       {
         object o = get(first);
         IMembers m = null;
-        if (o.GetType().GetInterface("IMembers") != null)
+        if (o != null && o.GetType().GetInterface("IMembers") != null)
           m = o as IMembers;
         else
-          m = getIMember(member, o);
+          m = getIMember(first, o);
         if (m != null)
         {
           m.set(last, value);
@@ -605,7 +609,7 @@ public static class SqlMacros
       }
       else
       {
-        v = String.Format("{0}", value);
+        v = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", value);
       }
     }
     return v;
@@ -624,7 +628,7 @@ public static class SqlMacros
       {
         case DataModel.TableFormat.Type.Integer:
         case DataModel.TableFormat.Type.Double:
-          v = String.Format("{0}", value);
+          v = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", value);
           break;
         case DataModel.TableFormat.Type.String:
         case DataModel.TableFormat.Type.Text:
@@ -640,7 +644,7 @@ public static class SqlMacros
       }
       else
       {
-        v = String.Format("{0}", value);
+        v = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", value);
       }
     }
     return v;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 [Collection("db")]
@@ -80,6 +81,29 @@ public class DataLayerTests
     Assert.Equal(30f, info.WeekClientPaid);
     Assert.Equal(-30f, info.ClientOwn);
     Assert.Equal(0f, info.ClientAvailable);
+
+    var ben = Db.Child("Clark", "Ben", Jan5);
+    Assert.True(new PayPlanOld(PayPlanOld.Type.PerWeek, ben.Id, 100, Jan5, 0, 0).Create(CMN.Adapt.Open, null, ref err), err);
+    Db.Exec("insert into pays(client,date,datefrom,dateto,amount) values(@p0,@p1,@p1,@p2,200)", ben.Id, Jan5.AddDays(2), Jan5.AddDays(7)); // Wednesday to the next Monday
+    Assert.Equal(new[] { 100f, 100f }, WeeklyInvoice.DateDict_t.Generate(Jan5.AddDays(7), ben).Values.Select(w => w.PaidClient));
+  }
+
+  [Fact]
+  public void AmountsAreWrittenAlikeUnderACommaCulture()
+  {
+    var c = Db.Child("Brown", "Amy", Jan5);
+    string err = "";
+    var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+    try
+    {
+      Assert.True(new PayPlanOld(PayPlanOld.Type.PerDay, c.Id, 30.5f, Jan5, 0, 0).Create(CMN.Adapt.Open, null, ref err), err);
+    }
+    finally
+    {
+      System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+    }
+    Assert.Equal(30.5f, PayPlanOld.Load(c.Id).WeekPlan(Jan5).Amount);
   }
 
   [Fact]
