@@ -173,6 +173,19 @@ public class ClientFormTests
   }
 
   [Fact]
+  public void GroupAddWithNoGroupToChooseAddsNothing()
+  {
+    var c = Db.Child("Brown", "Ben", Today);
+    using (var f = new OperationForm(c, OperationForm.Type.Group))
+    {
+      f.Show();
+      Named<ComboBox>(f, "cbKind").Items.Clear(); // as when no group is kept
+      Named<Button>(f, "btnAdd").PerformClick();
+    }
+    Assert.Empty(Db.Load(c.Id).InGroupList);
+  }
+
+  [Fact]
   public void PlanForTheSameWeekTakesThePlaceOfTheOldOneOnTheCard()
   {
     var c = Db.Child("Brown", "Ben", Today);

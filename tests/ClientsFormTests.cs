@@ -33,7 +33,10 @@ public class ClientsFormTests
       ((RadioButton)Reflect.Field(form, "rbAll")).Checked = true;
       Assert.Equal(new[] { "Adams, Amy", "Brown, Ben" }, Names(form));
 
-      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "gvClients_CellDoubleClick", new DataGridViewCellEventArgs(0, 1)), card =>
+      var grid = (DataGridView)Reflect.Field(form, "gvClients");
+      grid.Sort(grid.Columns[0], System.ComponentModel.ListSortDirection.Descending); // as a click on the Name header does
+      Assert.Equal(new[] { "Brown, Ben", "Adams, Amy" }, Names(form));
+      ClientFormTests.OnDialog<ClientForm>(() => Reflect.Call(form, "gvClients_CellDoubleClick", new DataGridViewCellEventArgs(0, 0)), card =>
       {
         Assert.Equal(gone.Id, ((ClientForm.Editor)Reflect.Field(card, "editor_")).Current.Id);
         Assert.Equal(active.Id, Convert.ToUInt32(ClientFormTests.NavButton(card, "btnPriorClient").Tag));

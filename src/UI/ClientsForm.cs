@@ -63,7 +63,7 @@ namespace UI
 
             gvClients.Rows.Clear();
             foreach (ClientOld c in clients_)
-                gvClients.Rows.Add(c.FullName, c.BirthdayInfo, c.AgeInfo, c.CurrentGroupText, c.CurrentPlanText, c.CurrentHoldText);
+                gvClients.Rows[gvClients.Rows.Add(c.FullName, c.BirthdayInfo, c.AgeInfo, c.CurrentGroupText, c.CurrentPlanText, c.CurrentHoldText)].Tag = c;
         }
 
         void OpenClient(uint id)
@@ -73,12 +73,13 @@ namespace UI
                 frm.AddClient(c.Id);
             if (frm.LoadClient(id))
                 frm.ShowDialog();
+            frm.Dispose();
             RefreshClients();
         }
 
         void gvClients_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0) OpenClient(clients_[e.RowIndex].Id);
+            if (e.RowIndex >= 0) OpenClient(((ClientOld)gvClients.Rows[e.RowIndex].Tag).Id);
         }
 
         void btnNew_Click(object sender, EventArgs e)

@@ -60,12 +60,13 @@ namespace UI
 			if (Format != null)
 			{
 				IDbConnection conn = CMN.Adapt.Open;
+				IDataReader r = null;
                 try
                 {
 					IDbCommand c = conn.CreateCommand();
 					c.CommandType = CommandType.Text;
 					c.CommandText = LoadQuery(Format);
-					IDataReader r = c.ExecuteReader();
+					r = c.ExecuteReader();
 					MakeColumns(r, Format);
 					while (r.Read())
 					{
@@ -80,7 +81,7 @@ namespace UI
 						{
 							if (format_.ContainFieldLabel(gvTable.Columns[col].Name, "SHA256"))
 							{
-								gvTable.Rows[row].Cells[col].Style.ForeColor = gvTable.Rows[row].Cells[col].Style.BackColor;
+								gvTable.Rows[row].Cells[col].Style.ForeColor = gvTable.DefaultCellStyle.BackColor;
 							}
 							gvTable.Rows[row].Cells[col].Value = r[gvTable.Columns[col].Name];
 						}
@@ -88,7 +89,7 @@ namespace UI
 					r.Close();
 					return true;
 				}
-				catch (Exception e) { MessageBox.Show(e.Message); }
+				catch (Exception e) { if (r != null) r.Close(); MessageBox.Show(e.Message); }
 			}
 			return false;
 		}
@@ -117,20 +118,20 @@ namespace UI
 		}
 
 		public TableLayoutPanel TableLayout { get { return layout_; } }
-		string Sha256Encode(object value, string name)
+		object Sha256Encode(object value, string name)
 		{
 			string s = "";
 			try
             {
                 s = value as string;
-                if (format_.ContainFieldLabel("password", "SHA256") && s.StartsWith("--"))
+                if (format_.ContainFieldLabel(name, "SHA256") && s.StartsWith("--"))
                 {
                     s = s.Substring(2);
                     s = Utils.text.EncodeUserPasswordBase64(s);
                 }
             }
 			catch (Exception e) { }
-			return s;
+			return s ?? value;
 		}
 		protected virtual string InsertCellQuery(int row)
 		{

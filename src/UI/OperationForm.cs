@@ -148,6 +148,7 @@ namespace ChildCare
         private void btnAdd_Click(object sender, EventArgs e)
         {
             DictItem kind = cbKind.SelectedItem as DictItem;
+            if (kind == null && type_ != Type.Hold) return;
             Run(delegate(IDbConnection conn, IDbTransaction tran, ref string err)
             {
                 if (type_ == Type.Hold) return AddPeriod(new ClientOld.HoldInfo(), conn, tran, ref err);

@@ -20,6 +20,7 @@ namespace UI
 		{
 			if (r.Name.ToUpper() == "TR")
 			{
+				if (r.IsEmptyElement) return true;
 				// Xml - read until end of element TR
 				while (r.Read())
 				{
