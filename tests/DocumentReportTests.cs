@@ -187,6 +187,12 @@ public class DocumentReportTests
     Assert.Equal("120", t.GetItem(5, 1).Text);
     Assert.Equal("Total", t.GetItem(0, 2).Text);
     Assert.Equal("-30", t.GetItem(9, 2).Text);
+
+    Db.Exec("insert into pays(client,date,datefrom,dateto,amount,payer) values(@p0,'2026-01-05','2026-01-04','2026-01-17',200,0)", amy.Id); // two weeks
+    report = new SummaryBalanceReport(Db.All(), new DateTime(2026, 1, 4), new DateTime(2026, 1, 17));
+    report.Create();
+    t = (Table)report.Pages[0].Table.GetItem(0, 2);
+    Assert.Equal(new[] { "150", "50", "200" }, new[] { t.GetItem(7, 1).Text, t.GetItem(7, 2).Text, t.GetItem(7, 3).Text }); // Cash: each week's part
   }
 
   static void Signs(ClientOld c, int type)

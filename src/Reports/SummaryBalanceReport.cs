@@ -110,15 +110,17 @@ namespace Reports
 						{
 							if ((invoice == null) || (!DTime.HasIntersection(p.DateFrom, p.DateTo, new DTime(invoice.Date), new DTime(invoice.DateTo))))
 								continue;
+							// the part of the payment that went to this week
+							float amount = invoice.ClientPayments.ContainsKey(p) ? invoice.ClientPayments[p] : invoice.PayerPayments.ContainsKey(p) ? invoice.PayerPayments[p] : 0;
 
 							if (p.Cheque.Length > 0)
-								weekCheck += p.Amount;
+								weekCheck += amount;
 							else if (p.Card)
-								weekCard += p.Amount;
+								weekCard += amount;
 							else  if (p.Credit)
-								weekCert += p.Amount;
+								weekCert += amount;
 							else
-								weekCash += p.Amount;
+								weekCash += amount;
 						}
 					}
 
