@@ -35,7 +35,7 @@ namespace Reports
             page.Table.AppendRow("Child's Name:", styleSimple, client_.FullName, styleData, "Birthday:", styleSimple.Right, 
                 DTime.ToMMddyyyy(client_.getDate("DBirth"), "/"), styleData);
             page.Table.AppendRow("Home Address:", styleSimple, client_.getString("Address"), styleData, 
-                Table.Column.SizePolicy.Expand, " ", "Room#", styleSimple, Table.Column.SizePolicy.Expand, client_.getString("Room"), client_.getString("City") + ", " + client_.getString("State") + ", " + client_.getString("Zip"), 
+                Table.Column.SizePolicy.Expand, " ", "Room#", styleSimple, Table.Column.SizePolicy.Expand, client_.getString("Room"), styleData, client_.getString("City") + ", " + client_.getString("State") + ", " + client_.getString("Zip"), 
                 styleData, Table.Column.SizePolicy.Expand);
             page.Table.AppendRow("Father's Name:", styleSimple, NA(client_.getString("FatherName")), styleData).ColumnsAutosize();
             page.Table.AppendRow("Contact Information:", styleSimple.Bold);
