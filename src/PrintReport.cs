@@ -288,11 +288,12 @@ public class PrintReport: IReportWithFilter
         }
         PointF pt = new PointF(rect.X, rect.Y);
         using (Font font = ls.Font)
-            size = e.Graphics.MeasureString(ls.Text, font, rect.Size, sf);
-        if (!onlysize)
         {
-            using (Font font = ls.Font)
+            size = e.Graphics.MeasureString(ls.Text, font, rect.Size, sf);
+            if (!onlysize)
+            {
                 e.Graphics.DrawString(ls.Text, font, ls.DrawBrush, rect, sf);
+            }
         }
     }
     public virtual void PrintPage(PrintPageEventArgs e)
