@@ -3,6 +3,6 @@ public class DBAccessConfig
 {
   public static string[] AccessString(string access)
   {
-    return Str.UTF64Decode(access.Trim()).Split(';');
+    return Str.Base64Decode(access.Trim()).Split(';');
   }
 }

@@ -64,7 +64,7 @@ public class DailyReport: Document
             float v5 = map.ContainsKey(d) ? map[d][4] : 0f;
             float v6 = map.ContainsKey(d) ? map[d][5] : 0f;
             tb.Append(DTime.ToMMddyyyy(d, "/"), v1 > 0 ? "$" + v1.ToString() : "", v2 > 0 ? "$" + v2.ToString() : "", v3 > 0 ? "$" + v3.ToString() : "", v4 > 0 ? "$" + v4.ToString() : "", v5 > 0 ? "$" + v5.ToString() : "", v6 > 0 ? "$" + v6.ToString() : "");
-            tb.SetBorder(tb.Rows.Count-1, RectangleStyle.Border.BOTTOM, .01f);
+            tb.SetBorder(tb.Rows.Count-1, RectangleStyle.Border.Bottom, .01f);
         }
         tb.Append("Total:", bold.Bold, tot[0] > 0 ? "$" + tot[0].ToString() : "", bold.Bold, tot[1] > 0 ? "$" + tot[1].ToString() : "", bold.Bold, tot[2] > 0 ? "$" + tot[2].ToString() : "", bold.Bold, tot[3] > 0 ? "$" + tot[3].ToString() : "", bold.Bold, tot[4] > 0 ? "$" + tot[4].ToString() : "", bold.Bold, tot[5] > 0 ? "$" + tot[5].ToString() : "", bold.Bold);
     }

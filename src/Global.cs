@@ -6,7 +6,6 @@ using SD = System.Drawing;
 using System.Windows.Forms;
 using System.Timers;
 using System.Collections.Generic;
-using DBUtils = Global;
 using System.Security.Cryptography;
 
 public class Global
@@ -100,13 +99,13 @@ public class Global
                             var access_l = DBAccessConfig.AccessString(access_s);
                             if (access_l.Length == 3)
                             {
-                                DBUtils.Server = access_l[0];
-                                DBUtils.UserId = access_l[1];
-                                DBUtils.Password = access_l[2];
+                                Server = access_l[0];
+                                UserId = access_l[1];
+                                Password = access_l[2];
                             }
                             break;
                         case "database":
-                            DBUtils.DataBase = words[1];
+                            DataBase = words[1];
                             break;
                     }
                 }

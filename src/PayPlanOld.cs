@@ -5,7 +5,6 @@ using System.Data;
 
 using static Sql;
 using CMN;
-using BaseObject = Sql.BaseObject<PayPlanOld>;
 using TELBELIA.Persistence.ChildCare;
 
 public class PayPlanOld : IdObject<PayPlanOld>

@@ -4,7 +4,6 @@ using System.Data;
 
 using static Sql;
 using CMN;
-using BaseObject = Sql.BaseObject<PrintRecord>;
 using TELBELIA.Persistence.Common;
 
 public class PrintRecord : IdObject<PrintRecord>

@@ -8,7 +8,7 @@ using CMN;
 public class Str
 {
   #region Base64 encoding
-  public static string UTF64Encode(string s)
+  public static string Base64Encode(string s)
   {
     if (s != null && s.Length > 0)
     {
@@ -18,7 +18,7 @@ public class Str
       return "";
   }
 
-  public static string UTF64Decode(string s)
+  public static string Base64Decode(string s)
   {
     if (s != null && s.Length > 0)
     {

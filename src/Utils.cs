@@ -5,7 +5,7 @@ namespace Utils
     // one-way (SHA-256, Base64): what the users table keeps and the login compares with
     public static string EncodeUserPasswordBase64(string password)
     {
-      return Str.UTF64Encode(Global.Sha256Encode(password));
+      return Str.Base64Encode(Global.Sha256Encode(password));
     }
   }
 }

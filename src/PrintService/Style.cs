@@ -110,7 +110,7 @@ namespace TELBELIA.Report.PrintService.Common
     public class RectangleStyle
     {
         [Flags]
-        public enum Border { Top = 1, Bottom = 2, BOTTOM = 2, Left = 4, Right = 8, All = 15 }
+        public enum Border { Top = 1, Bottom = 2, Left = 4, Right = 8, All = 15 }
 
         public float outerBorderWidth_ = 0f;
         float top, bottom, left, right;

@@ -12,7 +12,6 @@ using System.Data;
 using TELBELIA.Persistence.ChildCare;
 using TELBELIA.Report.PrintService;
 using TELBELIA.Report.PrintService.Common;
-using Client = ClientOld;
 
 namespace Reports
 {
@@ -22,7 +21,7 @@ namespace Reports
 
         public override string Name { get { return "Attendance"; } }
 
-        private List<Client> clients_ = new List<Client>();
+        private List<ClientOld> clients_ = new List<ClientOld>();
         private ClientVisitStorage visits_ = new ClientVisitStorage();
 
         private Dictionary<int, int> daycounts = new Dictionary<int, int>();
@@ -36,7 +35,7 @@ namespace Reports
         {
         }
 
-        public void Init(Group g, int year, int month, List<Client> clients, ClientVisitStorage visits, bool showAfterschool = false)
+        public void Init(Group g, int year, int month, List<ClientOld> clients, ClientVisitStorage visits, bool showAfterschool = false)
         {
             afterschool = showAfterschool;
 
@@ -51,7 +50,7 @@ namespace Reports
             clients_ = clients;
         }
 
-        public void PreloadData(List<Client> clients) { }
+        public void PreloadData(List<ClientOld> clients) { }
         private DateTime DayDate(int day) { return new DateTime(year_, month_, 1).AddDays(day - 1); }
         private bool IsWeekEnd(int day)
         {
@@ -78,7 +77,7 @@ namespace Reports
 
             // clients per page
             var CPP = 30;
-            var pages = new List<Client[]>();
+            var pages = new List<ClientOld[]>();
             var actives = clients_.OrderBy(l => l.LastName).ThenBy(x => x.FirstName).ToList();
             while (actives.Any())
             {
