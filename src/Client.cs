@@ -52,8 +52,7 @@ public class ClientOld : IdObject<ClientOld>
 
   public bool OnHold(DateTime dt)
   {
-    ClientOld.HoldInfo hi = HoldInfoOnDate(dt);
-    return hi != null;
+    return HoldInfoOnDate(dt) != null;
   }
   public HoldInfo HoldInfoOnDate(DateTime dt)
   {
@@ -80,8 +79,7 @@ public class ClientOld : IdObject<ClientOld>
     {
       if (ig.Group == group)
       {
-        bool bretn = DTime.HasIntersection(from, to, ig.Date, ig.DateTo);
-        if (bretn) return true;
+        if (DTime.HasIntersection(from, to, ig.Date, ig.DateTo)) return true;
       }
     }
     return false;
@@ -163,8 +161,7 @@ public class ClientOld : IdObject<ClientOld>
     if (id_ != 0)
     {
       IDbCommand cmd = SqlMacros.QueryCommand("select * from clients where id=" + id_.ToString(), conn, tran);
-      bool bret = Sql.LoadOne(cmd, this);
-      return bret;
+      return Sql.LoadOne(cmd, this);
     }
     else
         return false;
@@ -330,8 +327,7 @@ public class ClientOld : IdObject<ClientOld>
     get
     {
       uint code = getUInt("Race");
-      string name = RaceFacade.GetById(code).Name;
-      return name;
+      return RaceFacade.GetById(code).Name;
     }
   }
 
@@ -340,8 +336,7 @@ public class ClientOld : IdObject<ClientOld>
     get
     {
       uint code = getUInt("Race");
-      string name = RaceFacade.GetById(code).Abbreviation;
-      return name;
+      return RaceFacade.GetById(code).Abbreviation;
     }
   }
   public string AgeInfo
@@ -349,8 +344,7 @@ public class ClientOld : IdObject<ClientOld>
     get
     {
       int[] ages = DTime.AgeMonths(DateTime.Now.Date, getDate("DBirth"));
-      string s = string.Format("{0}.{1}", ages[0], ages[1]).Replace(".0", "");
-      return s;
+      return string.Format("{0}.{1}", ages[0], ages[1]).Replace(".0", "");
     }
   }
   public string BirthdayInfo { get { return DTime.ToMMddyyyy(getDate("DBirth"),"/"); } }
@@ -444,8 +438,7 @@ public class ClientOld : IdObject<ClientOld>
   static public bool LoadAllClients(IDbConnection conn, BaseObject<ClientOld>.List_t results)
   {
     results.Clear();
-    bool bretn = BaseObject<ClientOld>.LoadList(SqlMacros.QueryCommand("select * from clients order by lastname,firstname", conn), results,ClientMemberInitializer.Initializer);
-    return bretn;
+    return BaseObject<ClientOld>.LoadList(SqlMacros.QueryCommand("select * from clients order by lastname,firstname", conn), results,ClientMemberInitializer.Initializer);
   }
   public bool IsActive(DateTime dt1,DateTime dt2)
   {
@@ -543,8 +536,8 @@ public class ClientOld : IdObject<ClientOld>
   {
     get 
     {
-      PayPlanOld plOld = Plans.WeekPlan(DateTime.Now.Date);
-      return plOld == null ? "" : plOld.FullText; 
+      PayPlanOld plan = Plans.WeekPlan(DateTime.Now.Date);
+      return plan == null ? "" : plan.FullText; 
     }
   }
   public string CurrentGroupText
@@ -567,8 +560,8 @@ public class ClientOld : IdObject<ClientOld>
   {
     get
     {
-      PayPlanOld plOld = Plans.WeekPlan(DateTime.Now.Date);
-      return plOld == null ? "" : DTime.ToMMddyyyy(plOld.Date,"/");
+      PayPlanOld plan = Plans.WeekPlan(DateTime.Now.Date);
+      return plan == null ? "" : DTime.ToMMddyyyy(plan.Date,"/");
     }
   }
 

@@ -125,8 +125,7 @@ public class Global
     {
         get
         {
-            var r = System.Windows.Forms.Screen.GetWorkingArea(new System.Drawing.Point(100,100));
-            return r;
+            return System.Windows.Forms.Screen.GetWorkingArea(new System.Drawing.Point(100,100));
         }
     }
     public static NumberFormatInfo nfi = new NumberFormatInfo();
@@ -136,20 +135,17 @@ public class Global
         if (s == null || s.Length == 0) return 0;
         s = s.Replace(".", nfi.NumberDecimalSeparator);
         s = s.Replace(",", nfi.NumberDecimalSeparator);
-        var ret=Convert.ToDouble(s, nfi);
-        return ret;
+        return Convert.ToDouble(s, nfi);
     }
     public static float ToSingle(string s)
     {
         s = s.Replace(".", nfi.NumberDecimalSeparator);
         s = s.Replace(",", nfi.NumberDecimalSeparator);
-        var ret=Convert.ToSingle(s, nfi);
-        return ret;
+        return Convert.ToSingle(s, nfi);
     }
     public static string FromDouble(double v)
     {
-        string ret = Convert.ToString(v,nfi);
-        return ret;
+        return Convert.ToString(v,nfi);
     }
 
 }

@@ -104,8 +104,7 @@ public class OperationOld : IdObject<OperationOld>
 
     public override bool InitMembers(IDbConnection conn, IDbTransaction tran)
     {
-        bool ret = true;
-        return ret;
+        return true;
     }
     static public bool LoadList(uint client, IDbConnection conn, IDbTransaction tran, List_t result)
     {
@@ -115,8 +114,7 @@ public class OperationOld : IdObject<OperationOld>
     static public bool LoadList(IDbConnection conn, IDbTransaction tran, List_t result)
     {
         var script = String.Format("select * from operations order by client asc, date asc");
-        var ret = LoadList(SqlMacros.QueryCommand(script, conn, tran), result, null);
-        return ret;
+        return LoadList(SqlMacros.QueryCommand(script, conn, tran), result, null);
     }
     public bool Remove(IDbConnection conn, IDbTransaction tran,ref string err)
     {
@@ -139,8 +137,7 @@ public class OperationOld : IdObject<OperationOld>
             id_,
             "id");
 
-        bool ret = Sql.ExecuteOnRow(SqlMacros.QueryCommand(script, conn, tran), ref err);
-        return ret;
+        return Sql.ExecuteOnRow(SqlMacros.QueryCommand(script, conn, tran), ref err);
     }
     public bool Create(IDbConnection conn, IDbTransaction tran, ref string err)
     {

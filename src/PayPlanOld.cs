@@ -41,7 +41,7 @@ public class PayPlanOld : IdObject<PayPlanOld>
             for (; date >= FirstDate.Date; date = date.AddDays(-7))
             {
                 if (ContainsKey(date))
-                    return this[date] as PayPlanOld;
+                    return this[date];
             }
             return null;
         }
@@ -234,8 +234,7 @@ public class PayPlanOld : IdObject<PayPlanOld>
 
     public override bool InitMembers(IDbConnection conn, IDbTransaction tran)
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     //-----
@@ -270,8 +269,7 @@ public class PayPlanOld : IdObject<PayPlanOld>
         Date = Date; //need to trim time part
 
         string sql = "payment_plan".UpdateQuery(values_, id_, "idd");
-        bool ret = sql.QueryCommand(conn, tran).ExecuteOnRow(ref err);
-        return ret;
+        return sql.QueryCommand(conn, tran).ExecuteOnRow(ref err);
     }
 
     public bool Create(IDbConnection conn, IDbTransaction tran, ref string err)

@@ -80,8 +80,7 @@ public class PrintRecord : IdObject<PrintRecord>
     {
         get
         {
-            string name = LocalUserFacade.GetUserName((int)getUInt("userId"));
-            return name;
+            return LocalUserFacade.GetUserName((int)getUInt("userId"));
         }
     }
     public string PrintDate

@@ -88,8 +88,7 @@ public class WeeklyInvoice
         {
             get
             {
-                var ret = client.FullName;
-                return ret;
+                return client.FullName;
             }
         }
         public ClientPayInfo() { }
@@ -377,7 +376,7 @@ public class WeeklyInvoice
     {
         get
         {
-            return (uint)(weekPlan_ != null ? weekPlan_.PayerId : 0);
+            return weekPlan_ != null ? weekPlan_.PayerId : 0;
         }
     }
     public PayPlanOld WeekPlan

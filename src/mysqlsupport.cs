@@ -164,7 +164,7 @@ public class Sql
     else
     {
       uint val = (UInt32)r[field];
-      dest = val == (uint)1;
+      dest = val == 1;
     }
   }
   public static void ReadUInt(IDataReader r, string field, ref uint dest)
@@ -357,7 +357,7 @@ public class Sql
       {
         uint n = Convert.ToUInt32(o);
         if (n == 1)
-          return true; ;
+          return true;
       }
       return false;
     }
