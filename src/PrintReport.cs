@@ -56,7 +56,7 @@ public class PrintReport: IReportWithFilter
         preview_.Document = doc_;
         doc_.PrintPage += new PrintPageEventHandler(doc__PrintPage);
         doc_.BeginPrint += new PrintEventHandler(doc__BeginPrint);
-        doc_.EndPrint += new PrintEventHandler(doc__EndPrint1);
+        doc_.EndPrint += new PrintEventHandler(doc__EndPrint);
         dialog_.PrinterSettings.PrintToFile = false;   
         doc_.DefaultPageSettings.Margins.Left = 50;
         doc_.DefaultPageSettings.Margins.Top = 50;
@@ -77,7 +77,7 @@ public class PrintReport: IReportWithFilter
     public virtual void BeforeEndPrint()
     {
     }
-    void doc__EndPrint1(object sender, PrintEventArgs e)
+    void doc__EndPrint(object sender, PrintEventArgs e)
     {
         if (!doc_.PrintController.IsPreview)
         {
@@ -91,8 +91,7 @@ public class PrintReport: IReportWithFilter
                     if (rec.Type.Length > 0 && (rec.PrintId > 0 || rec.PrintCode.Length > 0))
                     {
                         var trans = CMN.DB.BeginTransaction(conn);
-                        var ret = rec.Create(conn, trans, ref msg);
-                        if (ret)
+                        if (rec.Create(conn, trans, ref msg))
                         {
                             trans.Commit();
                         }
@@ -392,7 +391,7 @@ public class PrintReport: IReportWithFilter
 		col.Print(e.Graphics, new RectangleF(this.page.Left, y, this.page.Width, this.page.Height - y), ref rf);
 	}
 
-    // IReport implementation
+    // IReportWithFilter implementation
     public bool IsExternalExport => this.ExternalExport;
     public virtual void Export() { }
 

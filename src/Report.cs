@@ -41,8 +41,7 @@ public abstract class BaseElement
     {
         get
         {
-            Brush b = Brushes.Black;
-            return b;
+            return Brushes.Black;
         }
     }
     public string Style
@@ -674,8 +673,7 @@ public class Element
     {
         get
         {
-            PointF p = new PointF(X, Y);
-            return p;
+            return new PointF(X, Y);
         }
     }
     public bool Has(string name)
@@ -778,8 +776,7 @@ public class Element
     {
         get
         {
-            Brush bs = System.Drawing.Brushes.Black;
-            return bs;
+            return System.Drawing.Brushes.Black;
         }
     }
 }
