@@ -23,7 +23,7 @@ public class DailyReport: Document
     public override void Create()
     {
         var page = this.AddPage();
-        var bold = new Style();
+        var style = new Style();
         var tot = new float[6];
         var map = new Dictionary<DateTime, float[]>();
         foreach (WeeklyPayment p in pays_)
@@ -57,15 +57,15 @@ public class DailyReport: Document
         tb.Append("Date", "Check", "Direct Deposit", "Cash", "Card", "DORVOLIA Credit", "CAPS");
         for (DateTime d = dt; d <= to; d = d.AddDays(1))
         {
-            float v1 = map.ContainsKey(d) ? map[d][0] : 0f;
-            float v2 = map.ContainsKey(d) ? map[d][1] : 0f;
-            float v3 = map.ContainsKey(d) ? map[d][2] : 0f;
-            float v4 = map.ContainsKey(d) ? map[d][3] : 0f;
-            float v5 = map.ContainsKey(d) ? map[d][4] : 0f;
-            float v6 = map.ContainsKey(d) ? map[d][5] : 0f;
-            tb.Append(DTime.ToMMddyyyy(d, "/"), v1 > 0 ? "$" + v1.ToString() : "", v2 > 0 ? "$" + v2.ToString() : "", v3 > 0 ? "$" + v3.ToString() : "", v4 > 0 ? "$" + v4.ToString() : "", v5 > 0 ? "$" + v5.ToString() : "", v6 > 0 ? "$" + v6.ToString() : "");
+            float check = map.ContainsKey(d) ? map[d][0] : 0f;
+            float direct = map.ContainsKey(d) ? map[d][1] : 0f;
+            float cash = map.ContainsKey(d) ? map[d][2] : 0f;
+            float card = map.ContainsKey(d) ? map[d][3] : 0f;
+            float credit = map.ContainsKey(d) ? map[d][4] : 0f;
+            float caps = map.ContainsKey(d) ? map[d][5] : 0f;
+            tb.Append(DTime.ToMMddyyyy(d, "/"), check > 0 ? "$" + check.ToString() : "", direct > 0 ? "$" + direct.ToString() : "", cash > 0 ? "$" + cash.ToString() : "", card > 0 ? "$" + card.ToString() : "", credit > 0 ? "$" + credit.ToString() : "", caps > 0 ? "$" + caps.ToString() : "");
             tb.SetBorder(tb.Rows.Count-1, RectangleStyle.Border.Bottom, .01f);
         }
-        tb.Append("Total:", bold.Bold, tot[0] > 0 ? "$" + tot[0].ToString() : "", bold.Bold, tot[1] > 0 ? "$" + tot[1].ToString() : "", bold.Bold, tot[2] > 0 ? "$" + tot[2].ToString() : "", bold.Bold, tot[3] > 0 ? "$" + tot[3].ToString() : "", bold.Bold, tot[4] > 0 ? "$" + tot[4].ToString() : "", bold.Bold, tot[5] > 0 ? "$" + tot[5].ToString() : "", bold.Bold);
+        tb.Append("Total:", style.Bold, tot[0] > 0 ? "$" + tot[0].ToString() : "", style.Bold, tot[1] > 0 ? "$" + tot[1].ToString() : "", style.Bold, tot[2] > 0 ? "$" + tot[2].ToString() : "", style.Bold, tot[3] > 0 ? "$" + tot[3].ToString() : "", style.Bold, tot[4] > 0 ? "$" + tot[4].ToString() : "", style.Bold, tot[5] > 0 ? "$" + tot[5].ToString() : "", style.Bold);
     }
 }

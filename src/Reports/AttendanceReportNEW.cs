@@ -65,12 +65,12 @@ namespace Reports
 
             var conn = CMN.Adapt.Open;
 
-            Style Style = new Style();
-            var styleTop = Style.VCenter;
-            var styleTitle = Style.Center.Bold.Resize(4.0f).VCenter;
-            var styleDate = Style.Bold.Center.VCenter;
-            var styleRight = Style.Right.VCenter;
-            var styleData = Style.Center.VCenter;
+            Style style = new Style();
+            var styleTop = style.VCenter;
+            var styleTitle = style.Center.Bold.Resize(4.0f).VCenter;
+            var styleDate = style.Bold.Center.VCenter;
+            var styleRight = style.Right.VCenter;
+            var styleData = style.Center.VCenter;
             var styleWeekend = styleTop.Center.BackColor(Color.Pink);
             var styleChecked = styleTop.Center.BackColor(Color.LightGray);
             styleData.FontSize = 8;
@@ -126,13 +126,13 @@ namespace Reports
                     int clientTotal = 0;
                     var schedule = cl.Schedule;
 
-                    var dayNum = rowNum.ToString();
+                    var num = rowNum.ToString();
                     var ln = cl.LastName;
                     var fn = cl.FirstName;
 
                     // 0, 1, 2 BYLINE columns
                     table.Add(0, clientNum, new object[] {
-                        dayNum, styleRight.Center,
+                        num, styleRight.Center,
                         ln, styleRight.Left,
                         fn, styleRight.Left,
                     });
@@ -309,12 +309,12 @@ namespace Reports
         {
             Landscape = true;
 
-            Style Style = new Style();
-            var styleTop = Style.VCenter;
-            var styleTitle = Style.Center.Bold.Resize(4.0f).VCenter;
-            var styleDate = Style.Bold.Center.VCenter;
-            var styleRight = Style.Right.VCenter;
-            var styleData = Style.Center.VCenter;
+            Style style = new Style();
+            var styleTop = style.VCenter;
+            var styleTitle = style.Center.Bold.Resize(4.0f).VCenter;
+            var styleDate = style.Bold.Center.VCenter;
+            var styleRight = style.Right.VCenter;
+            var styleData = style.Center.VCenter;
             styleData.FontSize = 8;
 
             var element = new Line();

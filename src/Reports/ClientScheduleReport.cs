@@ -21,8 +21,8 @@ namespace Reports
             for (DateTime d = from; d <= to; d = d.AddDays(1))
             { 
                 // !!! 0 -> Sunday
-                int days = (int)(d.DayOfWeek + 6) % 7;
-                totalWeeks[days]++;
+                int weekday = (int)(d.DayOfWeek + 6) % 7;
+                totalWeeks[weekday]++;
             }
 
             stat_.Clear();
@@ -43,7 +43,7 @@ namespace Reports
         int onpage = 25;
         public override void Create()
         {
-            int onpage_ = 0;
+            int rows = 0;
             Page p = null;
 
             Style center = new Style();
@@ -54,17 +54,17 @@ namespace Reports
 
             foreach (var client in clients_)
             {
-                if (onpage_ >= onpage|| p == null)
+                if (rows >= onpage|| p == null)
                 {
                     p = AddPage();
                     p.Table.Append("Name", "Birthday", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun"
                         );
                     p.Table.SetColumnWidth(Table.Column.SizePolicy.Manual, 0, 1);
                     p.Table.SetBorder(RectangleStyle.Border.All, null, 0.01f);
-                    onpage_ = 0;
+                    rows = 0;
                 }
 
-                onpage_ ++;
+                rows ++;
 
                 string[] days = new string[7];
                 string schedule = client.getString("schedule");

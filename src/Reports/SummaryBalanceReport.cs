@@ -53,9 +53,9 @@ namespace Reports
 
             List<DateTime> weeks = new List<DateTime>();
 
-            foreach (WeeklyInvoice.ClientPayInfo ninfo in list_)
+            foreach (WeeklyInvoice.ClientPayInfo clientInfo in list_)
             {
-                foreach (DateTime week in ninfo.Invoices.Keys.ToList())
+                foreach (DateTime week in clientInfo.Invoices.Keys.ToList())
                 {
                     if (!weeks.Contains(week))
                         weeks.Add(week);
