@@ -133,8 +133,8 @@ namespace Reports
                     }
                     else
                     {
-                        bool ii = sched.Length == 7 && sched[(int)dayDate.DayOfWeek] == '1';
-                        if (ii)
+                        bool scheduled = sched.Length == 7 && sched[(int)dayDate.DayOfWeek] == '1';
+                        if (scheduled)
                             st += ";cellBackColor:lightgray";
                     }
                     ClientVisit cv = visits_.Get(c.Id, dayDate);

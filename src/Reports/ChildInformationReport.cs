@@ -39,8 +39,8 @@ namespace Reports
             var img = ChildPicture.Get(client_.Id);
             if (img != null)
             { 
-                var wm2i = img.Height / img.VerticalResolution;
-                var ws2i = img.Width / img.HorizontalResolution;
+                var heightInches = img.Height / img.VerticalResolution;
+                var widthInches = img.Width / img.HorizontalResolution;
                 var w2 = 2.0f;
                 var img2 = new Img(img);
                 img2.WidthPolicy = Item.SizePolicy.Fixed;
@@ -49,8 +49,8 @@ namespace Reports
                 tab2.Add(0, 0, img2);
                 tab2.Width = 2;
                 tab2.SetColumnWidth(w2, Table.Column.SizePolicy.Fixed, 0);
-                tab2.Height = w2 * wm2i / ws2i;
-                tab2.SetRowHeight(w2 * wm2i / ws2i, Table.Row.SizePolicy.Fixed, 0);
+                tab2.Height = w2 * heightInches / widthInches;
+                tab2.SetRowHeight(w2 * heightInches / widthInches, Table.Row.SizePolicy.Fixed, 0);
                 rt.GetItem(2, 0).RowSpan = 5;
                 rt.Add(3, 0, "");
                 rt.SetColumnWidth(1.0f, Table.Column.SizePolicy.Fixed, 3);
@@ -79,9 +79,9 @@ namespace Reports
                 );
 
             var eo = client_.EligibilityOperation(DateTime.Now.Date);
-            var id = client_.getDate("immdate");
+            var immDate = client_.getDate("immdate");
             p.Table.AppendRow("CERTIFICATE OF IMMUNIZATION:", styleSimple, Table.Column.SizePolicy.Auto,
-                DTime.ToMMddyyyy(id, "/"), styleData, " ",
+                DTime.ToMMddyyyy(immDate, "/"), styleData, " ",
                 "ELIGIBILITY:", styleSimple, (eo == null?" ":eo.TypeName.Replace("Eligibility ", "")), styleData, " "
                 );
             p.Table.AppendRow(" ").BorderBottom(0.01f);

@@ -88,10 +88,10 @@ namespace Reports {
                 }
 
                 var eo = client_.EligibilityOperation(DateTime.Now.Date);
-                var id = client_.getDate("immdate");
+                var immDate = client_.getDate("immdate");
                 t = rt.AddObjectRow(0, rt.Rows.Count, new object[]{
                     "CERTIFICATE OF IMMUNIZATION:", styleSimple, 
-                    DTime.ToMMddyyyy(id, "/"), styleData, " ", "",
+                    DTime.ToMMddyyyy(immDate, "/"), styleData, " ", "",
                     "ELIGIBILITY:", styleSimple, (eo == null?" ":eo.TypeName.Replace("Eligibility ", "")), styleData, " ", ""
                     }, e.Graphics);
                 for(int i = 0; i < t.Columns.Count; i++) {

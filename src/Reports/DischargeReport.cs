@@ -24,9 +24,10 @@ public override bool PreloadData(IDbConnection conn)
             to_ = Filter.DateTo.Date;
 
 			String sql = String.Format(
-@"select o.comment as reason, o.date as dcdate,c.* from clients c inner join operations o on o.client = c.id where o.type = 2 and o.date between {0} and {1} order by c.lastname,c.firstname",
+@"select o.comment as reason, o.date as dcdate,c.* from clients c inner join operations o on o.client = c.id where o.type = {2} and o.date between {0} and {1} order by c.lastname,c.firstname",
                 SqlMacros.SqlValue(Filter.DateFrom),
-                SqlMacros.SqlValue(Filter.DateTo));
+                SqlMacros.SqlValue(Filter.DateTo),
+                (int)OperationOld.Type.Discharged);
 
            return Sql.BaseObject<DBObject>.LoadList(SqlMacros.QueryCommand(sql, conn, null), clients_, null); 
         }
@@ -80,23 +81,23 @@ public override bool PreloadData(IDbConnection conn)
             int nrows = (int)((h - rowHeight) / rowHeight);
             if (nrows > clients_.Count - currentClient) nrows = clients_.Count - currentClient;
 
-            RepTable.Table invoice = table.AddTable(0, 4 * 4, nrows);
-            invoice.Width = table.Width;
+            RepTable.Table discharges = table.AddTable(0, 4 * 4, nrows);
+            discharges.Width = table.Width;
 
             
-            invoice.Add(0, 0, "", styleBold);
-			invoice.Add(2, 0, "Last Name", styleBold);
-			invoice.Add(5, 0, "First Name", styleBold);
-			invoice.Add(8, 0, "Medicaid", styleBold);
-			invoice.Add(11, 0, "D/C Date", styleBold);
-			invoice.Add(14, 0, "Reason", styleBold);
+            discharges.Add(0, 0, "", styleBold);
+			discharges.Add(2, 0, "Last Name", styleBold);
+			discharges.Add(5, 0, "First Name", styleBold);
+			discharges.Add(8, 0, "Medicaid", styleBold);
+			discharges.Add(11, 0, "D/C Date", styleBold);
+			discharges.Add(14, 0, "Reason", styleBold);
 
-            invoice.Rows[0].Height = rowHeight;
+            discharges.Rows[0].Height = rowHeight;
 
-            for (int c = 0; c < invoice.Columns.Count; c++)
+            for (int c = 0; c < discharges.Columns.Count; c++)
             {
                 if (!(c % 3 != 2 && c != 1) || c == 0)
-                    invoice.Columns[c].AdjustWidthByCell(0, e.Graphics);
+                    discharges.Columns[c].AdjustWidthByCell(0, e.Graphics);
             }
 
 
@@ -104,32 +105,32 @@ public override bool PreloadData(IDbConnection conn)
             {
 				DBObject client =  clients_[currentClient + i];
 
-                invoice.Add(0, i + 1, (currentClient + i + 1).ToString(), styleData + ";align:center");
-				invoice.Add(2, i + 1, client.getString("lastname"), styleData + ";align:center");
-				invoice.Add(5, i + 1, client.getString("firstname"), styleData + ";align:center");				
-				invoice.Add(8, i + 1, client.getString("medicaid"), styleData + ";align:center");
+                discharges.Add(0, i + 1, (currentClient + i + 1).ToString(), styleData + ";align:center");
+				discharges.Add(2, i + 1, client.getString("lastname"), styleData + ";align:center");
+				discharges.Add(5, i + 1, client.getString("firstname"), styleData + ";align:center");				
+				discharges.Add(8, i + 1, client.getString("medicaid"), styleData + ";align:center");
 
-                invoice.Add(11, i + 1, DTime.ToMMddyyyy(client.getDate("dcdate"), "/"), styleData + ";align:center");
-				invoice.Add(14, i + 1, client.getString("reason"), styleData);
+                discharges.Add(11, i + 1, DTime.ToMMddyyyy(client.getDate("dcdate"), "/"), styleData + ";align:center");
+				discharges.Add(14, i + 1, client.getString("reason"), styleData);
 
-                invoice.Rows[i + 1].Height = rowHeight;
+                discharges.Rows[i + 1].Height = rowHeight;
 
-                for (int c = 0; c < invoice.Columns.Count; c++)
+                for (int c = 0; c < discharges.Columns.Count; c++)
                 {
-                    if (invoice.GetCell(c, i + 1) == null)
-                        invoice.Add(c, i + 1, " ", "");
+                    if (discharges.GetCell(c, i + 1) == null)
+                        discharges.Add(c, i + 1, " ", "");
 
-                    invoice.GetCell(c, i + 1).topBorderWidth = 0.01f;
-                    invoice.GetCell(c, i + 1).bottomBorderWidth = 0.01f;
+                    discharges.GetCell(c, i + 1).topBorderWidth = 0.01f;
+                    discharges.GetCell(c, i + 1).bottomBorderWidth = 0.01f;
 
                     if (c % 3 == 1 || c == 0)
-                        invoice.GetCell(c, i + 1).leftBorderWidth = 0.01f;
+                        discharges.GetCell(c, i + 1).leftBorderWidth = 0.01f;
 
-                    if (c == invoice.Columns.Count - 1)
-                        invoice.GetCell(c, i + 1).rightBorderWidth = 0.01f;
+                    if (c == discharges.Columns.Count - 1)
+                        discharges.GetCell(c, i + 1).rightBorderWidth = 0.01f;
 
                     if (!(c % 3 != 2 && c != 1) || c == 0)
-                        invoice.Columns[c].AdjustWidthByCell(i + 1, e.Graphics);
+                        discharges.Columns[c].AdjustWidthByCell(i + 1, e.Graphics);
                 }
             }
 

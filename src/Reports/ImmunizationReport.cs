@@ -67,13 +67,13 @@ namespace Reports {
             rt.Print(e.Graphics, ref lastbounds);
             //--
             y = lastbounds.Bottom;
-            float he = page.Height - y;
+            float restHeight = page.Height - y;
             //--
             if (currentPage_ == 1) {
                 currentClient = 0;
             }
             float rowHeight = 0.2f;
-            int maxl = (int)((he - rowHeight) / rowHeight);
+            int maxl = (int)((restHeight - rowHeight) / rowHeight);
             if (maxl > records_.Count - currentClient) maxl = records_.Count - currentClient;
             RepTable.Table t = rt.AddTable(0, 3, maxl);
             t.Width = rt.Width;
@@ -86,9 +86,9 @@ namespace Reports {
                 t.Columns[n].AdjustWidthByCell(0, e.Graphics);
             }
             for (int k = 0; k < maxl; k++) {
-                var lo = records_[currentClient + k];
-                for(int n = 0; n < lo.Count; n++) {
-                    t.Add(n, k + 1, lo[n], style);
+                var rec = records_[currentClient + k];
+                for(int n = 0; n < rec.Count; n++) {
+                    t.Add(n, k + 1, rec[n], style);
                     t.GetCell(n, k + 1).outerBorderWidth = 0.01f;
                     t.Columns[n].AdjustWidthByCell(k+1, e.Graphics);
                 }

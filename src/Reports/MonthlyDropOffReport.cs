@@ -41,13 +41,13 @@ namespace Reports
 
         public class Line
         {
-            public string Day, Weekday, SignOut, Name, Relationship;
+            public string Day, Weekday, SignIn, Name, Relationship;
             public Image OutImage {
                 get {
                     if (OutSignature == "" || OutSignature == null)
                         return null;
-                    var bmp = Convert.FromBase64String(OutSignature);
-                    var ms = new MemoryStream(bmp);
+                    var imageBytes = Convert.FromBase64String(OutSignature);
+                    var ms = new MemoryStream(imageBytes);
                     Image res;
                     using (var read = Image.FromStream(ms)) res = new Bitmap(read);
                     ms.Close();
@@ -68,7 +68,7 @@ namespace Reports
                 Line line = new Line();
                 line.Day = sign.Key.Day.ToString();
                 line.Weekday = sign.Key.Date.DayOfWeek.ToString();
-                line.SignOut = sign.Value.DateRec.ToString("T", CultureInfo.CreateSpecificCulture("hr-HR"));
+                line.SignIn = sign.Value.DateRec.ToString("T", CultureInfo.CreateSpecificCulture("hr-HR"));
                 if (NeedSign) line.OutSignature = sign.Value.Signature;
                 if (sign.Value.PickupPersonId == null)
                 {
@@ -94,7 +94,7 @@ namespace Reports
                 Line line = new Line();
                 line.Day = sign.Key.Day.ToString();
                 line.Weekday = sign.Key.Date.DayOfWeek.ToString();
-                line.SignOut = sign.Value.DateRec.ToString("T", CultureInfo.CreateSpecificCulture("hr-HR"));
+                line.SignIn = sign.Value.DateRec.ToString("T", CultureInfo.CreateSpecificCulture("hr-HR"));
                 if (NeedSign)
                     line.OutSignature = sign.Value.Signature;
                 if (sign.Value.PickupPersonId == null)
@@ -127,11 +127,11 @@ namespace Reports
 
             var lines = CreateLines();
             if (lines.Count == 0) return;
-            const int num = 10;
+            const int linesPerPage = 10;
             var lst = new List<Line[]>();
             while (lines.Any())
             {
-                var arr = lines.Take(num).ToArray();
+                var arr = lines.Take(linesPerPage).ToArray();
                 lst.Add(arr);
                 lines.RemoveRange(0, arr.Length);
             }
@@ -160,17 +160,11 @@ namespace Reports
 
                 foreach (Line line in arr)
                 {
-                    var day = line.Day;
-                    var weekday = line.Weekday;
-                    var signOut = line.SignOut;
-                    var name = line.Name;
-                    var rltsh = line.Relationship;
                     ++i;
-                    table.Add(0, i, day, styleR.Center, weekday, styleR.Center, signOut, styleR.Center, name, styleR.Center, rltsh, styleR.Center);
+                    table.Add(0, i, line.Day, styleR.Center, line.Weekday, styleR.Center, line.SignIn, styleR.Center, line.Name, styleR.Center, line.Relationship, styleR.Center);
                     if (NeedSign)
                     {
-                        var imgOut = line.OutImage;
-                        var img = new Img(imgOut)
+                        var img = new Img(line.OutImage)
                         {
                             WidthPolicy = Item.SizePolicy.Conform, 
                             HeightPolicy = Item.SizePolicy.Conform

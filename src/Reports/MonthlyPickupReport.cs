@@ -49,8 +49,8 @@ namespace Reports
                 {
                     if (OutSignature == "" || OutSignature == null)
                         return null;
-                    var bmp = Convert.FromBase64String(OutSignature);
-                    var ms = new MemoryStream(bmp);
+                    var imageBytes = Convert.FromBase64String(OutSignature);
+                    var ms = new MemoryStream(imageBytes);
                     Image res;
                     using (var read = Image.FromStream(ms)) res = new Bitmap(read);
                     ms.Close();
@@ -103,11 +103,11 @@ namespace Reports
 
             var lines = CreateLines();
             if (lines.Count == 0) return;
-            const int num = 10;
+            const int linesPerPage = 10;
             var lst = new List<Line[]>();
             while (lines.Any())
             {
-                var arr = lines.Take(num).ToArray();
+                var arr = lines.Take(linesPerPage).ToArray();
                 lst.Add(arr);
                 lines.RemoveRange(0, arr.Length);
             }
@@ -141,16 +141,10 @@ namespace Reports
                 foreach (Line line in arr)
                 {
                     ++i;
-                    var day = line.Day;
-                    var weekday = line.Weekday;
-                    var signOut = line.SignOut;
-                    var name = line.Name;
-                    var rltsh = line.Relationship;
-                    table.Add(0, i, day, styleR.Center, weekday, styleR.Center, signOut, styleR.Center, name, styleR.Center, rltsh, styleR.Center);
+                    table.Add(0, i, line.Day, styleR.Center, line.Weekday, styleR.Center, line.SignOut, styleR.Center, line.Name, styleR.Center, line.Relationship, styleR.Center);
                     if (NeedSign)
                     {
-                        var imgOut = line.OutImage;
-                        var img = new Img(imgOut)
+                        var img = new Img(line.OutImage)
                         {
                             WidthPolicy = Item.SizePolicy.Conform, 
                             HeightPolicy = Item.SizePolicy.Conform

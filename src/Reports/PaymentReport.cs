@@ -34,7 +34,7 @@ namespace Reports
 
 			dt_ = Filter.DateFrom.Date;
 			dt_ = dt_.AddDays( -(int)dt_.DayOfWeek );
-			weeks_ = (int)(Filter.DateTo.Date - dt_).Days/7 + 1;
+			weeks_ = (Filter.DateTo.Date - dt_).Days/7 + 1;
 
 			invoices_.Clear();
 			paidAmount.Clear();
@@ -174,7 +174,7 @@ namespace Reports
 			     d < dt_.AddDays(7*weeks_); d = d.AddDays(1) )
 			{
 				string stl = style + ";align:center";
-				int dn = (int)(d-dt_).Days + 1;
+				int dn = (d-dt_).Days + 1;
 				if( d.DayOfWeek == DayOfWeek.Saturday
 				    || d.DayOfWeek == DayOfWeek.Sunday )
 				{

@@ -89,12 +89,12 @@ namespace Reports
 					{ "", "Date", "Frequency", " ",
 					  "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"
 					} ) );
-				int num = 0;
+				int rowNumber = 0;
 				while( lines.Count < 21 )
 				{
-					num++;
+					rowNumber++;
 					List<string> r1 = new List<string>();
-					r1.Add( num.ToString() );
+					r1.Add( rowNumber.ToString() );
 					r1.AddRange( new string[]{" ", " ", " x Week", " ", " ", " ", " ", " ", " ", " "} );
 					lines.Add( r1 );
 				}

@@ -97,7 +97,7 @@ namespace Reports
                 table1.Columns[2].AdjustWidthByCell(0, e.Graphics);
 
                 table.Add(0, table.Rows.Count, " ", styleData);
-                table1 = table.AddObjectRow(0, table.Rows.Count, new object[] { stod + "", styleBold}, e.Graphics);
+                table1 = table.AddObjectRow(0, table.Rows.Count, new object[] { stod, styleBold}, e.Graphics);
                 table1.GetCell(0, 0).bottomBorderWidth = 0.01f;
 
                 table.Add(0, table.Rows.Count, " ", styleData);
@@ -241,7 +241,7 @@ namespace Reports
                 table1.Columns[3].AdjustWidthByCell(0, e.Graphics);
 
                 table.Add(0, table.Rows.Count, " ", styleData);
-                table1 = table.AddObjectRow(0, table.Rows.Count, new object[] { "Days for Services: ", "", stod + "", styleT12}, e.Graphics);
+                table1 = table.AddObjectRow(0, table.Rows.Count, new object[] { "Days for Services: ", "", stod, styleT12}, e.Graphics);
                 table1.Columns[0].AdjustWidthByCell(0, e.Graphics);
 
                 table.Add(0, table.Rows.Count, " ", styleData);
