@@ -91,7 +91,7 @@ namespace UI
             }
         }
 
-        private object GetClientfield(ClientOld client, string name, FieldManager field)
+        private object GetClientField(ClientOld client, string name, FieldManager field)
         {
             if (name == "Enrolled")
             {
@@ -207,7 +207,7 @@ namespace UI
             editor_.LoadTemplate(Resource.ClientFormLayout);
             editor_.CreateLayout(layoutTable);
             editor_.SaveField = SaveClientField;
-            editor_.GetField = GetClientfield;
+            editor_.GetField = GetClientField;
             editor_.ButtonClick = ClickClientField;
 
             Button btnPriorClient = editor_.Template.GetButton("btnPriorClient");

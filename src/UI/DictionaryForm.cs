@@ -142,8 +142,7 @@ namespace UI
 				names.Add(gvTable.Columns[col].Name);
 				values.Add(SqlMacros.SqlValue(Sha256Encode(gvTable.Rows[row].Cells[col].Value, gvTable.Columns[col].Name), gvTable.Columns[col].Name, Format));
 			}
-			string ss = String.Format("INSERT INTO {0} ({1}) VALUES({2});SELECT LAST_INSERT_ID()", Format.Name, String.Join(",",names.ToArray()), String.Join(",",values.ToArray()));
-			return ss;
+			return String.Format("INSERT INTO {0} ({1}) VALUES({2});SELECT LAST_INSERT_ID()", Format.Name, String.Join(",",names.ToArray()), String.Join(",",values.ToArray()));
 		}
 		bool Insert(string query, ref Int64 id, ref string error)
 		{
@@ -196,9 +195,9 @@ namespace UI
 			{
 				string query = InsertCellQuery(row);
 				string error = "";
-				long id1 = 0;
-				if (!Insert(query, ref id1, ref error)) { MessageBox.Show(error); return; }
-				gvTable.Rows[row].HeaderCell.Value = string.Format("{0}",id1);
+				long newId = 0;
+				if (!Insert(query, ref newId, ref error)) { MessageBox.Show(error); return; }
+				gvTable.Rows[row].HeaderCell.Value = string.Format("{0}",newId);
 			}
 		  }
 		}

@@ -116,19 +116,19 @@ namespace UI
 			}
         }
 
-        void button2_Click(object sender, EventArgs e)
+        void btnClients_Click(object sender, EventArgs e)
         {
             ClientsForm f = new ClientsForm();
             f.ShowDialog();
         }
 
-        void button1_Click(object sender, EventArgs e)
+        void btnAttendance_Click(object sender, EventArgs e)
         {
-            DateTime dt0 = dtMonth.Value;
-            dt0 = dt0.AddDays(1- dtMonth.Value.Day);
-            DateTime dt1 = dt0.AddMonths(1);
-            dt1 = dt1.AddDays(-1);
-            AttendanceForm1 f= new AttendanceForm1(dt0,dt1);
+            DateTime first = dtMonth.Value;
+            first = first.AddDays(1- dtMonth.Value.Day);
+            DateTime last = first.AddMonths(1);
+            last = last.AddDays(-1);
+            AttendanceForm1 f= new AttendanceForm1(first,last);
             f.ShowDialog();
         }
         
@@ -155,7 +155,7 @@ namespace UI
             this.btnAttendance = new System.Windows.Forms.Button();
             this.btnClients = new System.Windows.Forms.Button();
             this.layDictionaries = new System.Windows.Forms.FlowLayoutPanel();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnReports = new System.Windows.Forms.Button();
             this.chkSlowClients = new System.Windows.Forms.CheckBox();
 			this.chkPrintToPdf = new System.Windows.Forms.CheckBox();
 			this.SuspendLayout();
@@ -179,7 +179,7 @@ namespace UI
             this.btnAttendance.TabIndex = 1;
             this.btnAttendance.Text = "Attendance";
             this.btnAttendance.UseVisualStyleBackColor = true;
-            this.btnAttendance.Click += new System.EventHandler(this.button1_Click);
+            this.btnAttendance.Click += new System.EventHandler(this.btnAttendance_Click);
             // 
             // btnClients
             // 
@@ -189,7 +189,7 @@ namespace UI
             this.btnClients.TabIndex = 2;
             this.btnClients.Text = "All Children";
             this.btnClients.UseVisualStyleBackColor = true;
-            this.btnClients.Click += new System.EventHandler(this.button2_Click);
+            this.btnClients.Click += new System.EventHandler(this.btnClients_Click);
             // 
             // layDictionaries
             // 
@@ -204,15 +204,15 @@ namespace UI
             this.layDictionaries.Size = new System.Drawing.Size(22, 22);
             this.layDictionaries.TabIndex = 0;
             // 
-            // button1
+            // btnReports
             // 
-            this.button1.Location = new System.Drawing.Point(12, 99);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(242, 23);
-            this.button1.TabIndex = 5;
-            this.button1.Text = "Reports and Paper Work";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.btnReports.Location = new System.Drawing.Point(12, 99);
+            this.btnReports.Name = "btnReports";
+            this.btnReports.Size = new System.Drawing.Size(242, 23);
+            this.btnReports.TabIndex = 5;
+            this.btnReports.Text = "Reports and Paper Work";
+            this.btnReports.UseVisualStyleBackColor = true;
+            this.btnReports.Click += new System.EventHandler(this.btnReports_Click);
             // 
             // chkSlowClients
             // 
@@ -246,7 +246,7 @@ namespace UI
             this.Controls.Add(this.chkPrintToPdf);
             this.Controls.Add(this.chkSlowClients);
             this.Controls.Add(this.btnClients);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnReports);
             this.Controls.Add(this.layDictionaries);
             this.Controls.Add(this.btnAttendance);
             this.Controls.Add(this.dtMonth);
@@ -262,13 +262,13 @@ namespace UI
         }
         #endregion
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void btnReports_Click(object sender, EventArgs e)
         {
             TELBELIA.ChildCare.StatisticForm f = new TELBELIA.ChildCare.StatisticForm(dtMonth.Value.Year, dtMonth.Value.Month);
             f.ShowDialog();
         }
 
-        System.Windows.Forms.Button button1;
+        System.Windows.Forms.Button btnReports;
 
         System.Windows.Forms.CheckBox chkSlowClients;
 

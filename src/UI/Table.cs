@@ -328,23 +328,23 @@ namespace UI
 								if (GetValueMember != null)
 									GetValueMember(c, e);
 
-								CheckBox rb = c as CheckBox;
+								CheckBox cb = c as CheckBox;
 
 								if (e.Value == null)
 								{
-									rb.Checked = false;
+									cb.Checked = false;
 								}
 								else if (e.Value.GetType() == typeof(bool))
 								{
-									rb.Checked = (bool)e.Value;
+									cb.Checked = (bool)e.Value;
 								}
 								else if (e.Value.GetType() == typeof(uint))
 								{
-									rb.Checked = (uint)e.Value == 1;
+									cb.Checked = (uint)e.Value == 1;
 								}
 								else
 								{
-									rb.Checked = e.Value.Equals(1);
+									cb.Checked = e.Value.Equals(1);
 								}
 							}
 						}
@@ -719,7 +719,7 @@ namespace UI
 							}
 
 							layout.ColumnStyles[col].SizeType = SizeType.Absolute;
-							layout.ColumnStyles[col].Width = (float)clf.Width;
+							layout.ColumnStyles[col].Width = clf.Width;
 						}
 
 						if (clf.Height  > 0)
@@ -894,7 +894,7 @@ namespace UI
 
 						SetValueArgs e2 = new SetValueArgs();
 						e2.Member = str;
-						e2.NewValue = (uint)(c.Checked ? (int)div : 0);
+						e2.NewValue = c.Checked ? div : 0;
 
 						if (SetValueMember != null)
 						{
